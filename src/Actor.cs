@@ -533,7 +533,7 @@ namespace Fields
                             {
                                 blockReason = "actor";
                             }
-                            else if (this is Fields.Actors.Player)
+                            else if (this is global::Fields.Actors.Player)
                             {
                                 // The player may not move to a point 60 units ahead that would be
                                 // off screen.
@@ -752,7 +752,7 @@ namespace Fields
             // removed outright.
             if (position.Y <= -1000)
             {
-                if (this is Fields.Actors.Player)
+                if (this is global::Fields.Actors.Player)
                 {
                     Action("shot");
                 }
@@ -950,7 +950,7 @@ namespace Fields
         {
             // The arm aims only with a target and while not reloading. The player in Unaimed mode
             // always aims straight ahead.
-            if (Reloading || (TargetedActor == -1 && !(this is Fields.Actors.Player && game.Unaimed)))
+            if (Reloading || (TargetedActor == -1 && !(this is global::Fields.Actors.Player && game.Unaimed)))
             {
                 Aiming = false;
             }
@@ -1002,7 +1002,7 @@ namespace Fields
                 Target = forward * 100;
                 Target += position + shoulderPos;
 
-                if (this is Fields.Actors.Player && game.Unaimed)
+                if (this is global::Fields.Actors.Player && game.Unaimed)
                 {
                     if (animationPlayer.CurrentClip == skinningData.AnimationClips["Run"])
                     {
@@ -1017,7 +1017,7 @@ namespace Fields
                 }
                 else
                 {
-                    if (!(this is Fields.Actors.Friendly) && CurrentAction == "run")
+                    if (!(this is global::Fields.Actors.Friendly) && CurrentAction == "run")
                     {
                         TimeSpan time = animationPlayer.CurrentTime;
                         // When not aiming, non-friendly runners swing the right arm in a sine of

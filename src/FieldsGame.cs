@@ -93,7 +93,7 @@ namespace Fields
                 actorEngine.Actors.Clear();
             CrewManager.Init();
             startCrew.Clear();
-            LoadLevel("Home");
+            LoadLevel("Tutorial");
         }
 
         protected override void Initialize()
@@ -173,6 +173,7 @@ namespace Fields
             // load it stays null, which Update then dereferences.
             switch (Level)
             {
+                case "Tutorial": levelClass = new Tutorial(this); break;
                 case "Home": levelClass = new Home(this); break;
                 case "Night": levelClass = new Night(this); break;
                 case "Desert": levelClass = new Desert(this); break;
@@ -349,6 +350,14 @@ namespace Fields
             // entry 0, giving entry0 % 6. Negative max returns a value that may be negative or
             // zero.
             return randomTable[randomUpto++ % randomCount] % max; 
+        }
+
+        /// <summary>
+        /// From 0 up to max, drawn from the same table as Random(int).
+        /// </summary>
+        public float Random(float max)
+        {
+            return randomTable[randomUpto++ % randomCount] / (float)int.MaxValue * max;
         }
     }
 }

@@ -7,6 +7,9 @@ namespace Fields
 {
     class Helper
     {
+        public const float pi = (float)Math.PI;
+        public const float halfPi = (float)Math.PI / 2;
+
         /// <summary>
         /// Yaw about Y, measured from +Z toward +X. Atan2 returns NaN only when a component is NaN,
         /// and that case is mapped to 0 here.

@@ -100,7 +100,7 @@ namespace Fields
             {
                 // Hits on the boss are ignored so its own rockets pass through it; the cast throws
                 // if the boss is not a RocketBoss.
-                Fields.Actors.RocketBoss RB = (Fields.Actors.RocketBoss)game.levelClass.Boss;
+                global::Fields.Actors.RocketBoss RB = (global::Fields.Actors.RocketBoss)game.levelClass.Boss;
                 if (shot == RB)
                 {
                     return;
