@@ -34,6 +34,8 @@ namespace Fields
         private void Explode(string hit)
         {
             game.particleEngine.AddExplosion(position, 500, 50, 400);
+            RocketBoss rb = game.levelClass.Boss as RocketBoss;
+            if (rb != null) rb.RocketHit = position;
             if (hit == "ground")
             {
                 game.particleEngine.AddDirtCloud(position);

@@ -1,0 +1,47 @@
+// Melee chase: runs at its target and strikes once within 100 units.
+using System;
+using Microsoft.Xna.Framework;
+
+namespace Fields.AI
+{
+    public class SwordAttack : Behaviour
+    {
+        public SwordAttack(Automation automation, Actor actor, FieldsGame game)
+            : base(automation, actor, game)
+        {
+        }
+
+        public override void ReportEvent(string eventName, string detail)
+        {
+            if (eventName == "blocked")
+            {
+                if (detail == "land")
+                    actor.Action("jump");
+                else if (detail != "cliff")
+                    Turn();
+            }
+        }
+
+        public override void Update(float dt)
+        {
+            base.Update(dt);
+            if (target == null || target.shot)
+            {
+                actor.Action("stop");
+                StartTargetTimer(1000);
+                return;
+            }
+
+            actor.IdleTime = 0;
+            Turn(targetRotation);
+            // Stands inside 50 units and closes in beyond, as NinjaSwarm's fight mode does.
+            if (tangent.Length() < 50)
+                actor.Action("stop");
+            else
+                actor.Action("run");
+
+            if (tangent.Length() < 100)
+                actor.Action("shoot");
+        }
+    }
+}

@@ -1,0 +1,2 @@
+float SampleWeights[15];
+float2 SampleOffsets[15];

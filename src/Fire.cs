@@ -1,0 +1,14 @@
+// A camp fire: a flame emitter fixed at one point, rising, that burns until the level restarts.
+using Microsoft.Xna.Framework;
+
+namespace Fields
+{
+    class Fire : FireBlast
+    {
+        public Fire(Vector3 position, int count, FieldsGame game)
+            : base(count, game)
+        {
+            Initialize(position, Vector3.Up);
+        }
+    }
+}

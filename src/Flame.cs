@@ -1,0 +1,79 @@
+// One flame of an Explosion: flies straight in local time and fades to nothing over its life.
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Fields
+{
+    class Flame
+    {
+        FieldsGame game;
+        float velocity, alpha, lifeTime, lifeSpan;
+
+        public Vector3 Position;
+        public Vector3 Direction;
+        public Color Alpha;
+        public bool Dead = true;
+
+        public Flame(FieldsGame game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>
+        /// rotation and mult would only turn the sprite, which a point sprite cannot show.
+        /// </summary>
+        public void Initialize(float velocity, float a, Vector3 position, Vector3 direction, float lifespan, float rotation, float mult)
+        {
+            this.velocity = velocity;
+            alpha = a;
+            Position = position;
+            Direction = direction;
+            lifeSpan = lifespan;
+            lifeTime = 0;
+            Alpha = new Color(new Vector4(1, 1, 1, a));
+            Dead = false;
+        }
+
+        public void Update()
+        {
+            float dt = game.Fields.GetElapsedTime(ref Position);
+            // Velocity is in units per 100 ms, as for Dirt.
+            Position += Direction * velocity * (dt / 100);
+            lifeTime += dt;
+            if (lifeTime >= lifeSpan)
+            {
+                // Explosion keeps drawing a dead flame's last colour, so it must end transparent.
+                lifeTime = lifeSpan;
+                Dead = true;
+            }
+            Alpha = new Color(new Vector4(1, 1, 1, alpha * (1 - lifeTime / lifeSpan)));
+        }
+
+        /// <summary>
+        /// Draws point sprites as Explosion.Draw does: additive flames, or alpha-blended sprites
+        /// that write depth.
+        /// </summary>
+        public static void DrawSprites(FieldsGame game, Effect effect, VertexPositionColor[] sprites, int count, bool additive)
+        {
+            GraphicsDevice device = game.graphicsEngine.device;
+            device.RenderState.PointSpriteEnable = true;
+            device.RenderState.AlphaBlendEnable = true;
+            device.RenderState.SourceBlend = Blend.SourceAlpha;
+            device.RenderState.DestinationBlend = additive ? Blend.One : Blend.InverseSourceAlpha;
+            device.RenderState.DepthBufferWriteEnable = !additive;
+            device.VertexDeclaration = game.graphicsEngine.vertexDeclaration;
+            effect.Parameters["WVPMatrix"].SetValue(game.graphicsEngine.viewMatrix * game.graphicsEngine.projectionMatrix);
+
+            effect.Begin();
+            effect.CurrentTechnique.Passes[0].Begin();
+            device.DrawUserPrimitives(PrimitiveType.PointList, sprites, 0, count);
+            effect.CurrentTechnique.Passes[0].End();
+            effect.End();
+
+            device.RenderState.PointSpriteEnable = false;
+            device.RenderState.DepthBufferWriteEnable = true;
+            device.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
+            device.RenderState.AlphaBlendEnable = false;
+        }
+    }
+}

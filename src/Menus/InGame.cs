@@ -1,0 +1,28 @@
+// Pause menu: resume play, or leave for the title screen.
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Fields.Menus
+{
+    public class InGame : Menu
+    {
+        public InGame(FieldsGame game)
+            : base(game)
+        {
+        }
+
+        public override void Initialize()
+        {
+            base.Initialize();
+            background = game.Content.Load<Texture2D>("Textures/title/mountain");
+            items = new string[] { "Resume", "Main Menu" };
+            itemCount = items.Length;
+        }
+
+        protected override void Select(int selected, int player)
+        {
+            InMenu = false;
+            if (items[selected] == "Main Menu")
+                game.MainMenu.Start();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+// Base of every particle effect that ParticleEngine queues on its workers and draws.
+namespace Fields
+{
+    public class ParticleParent
+    {
+        public bool Dead;
+
+        public virtual void Update()
+        {
+        }
+
+        public virtual void Draw()
+        {
+        }
+    }
+}
