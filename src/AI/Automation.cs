@@ -8,7 +8,7 @@ namespace Fields.AI
     public class Automation
     {
         /// <summary>
-        /// NextTarget only picks targets nearer than this.
+        /// Targets further away than this are not legal.
         /// </summary>
         const float TargetRange = 1000;
 
@@ -108,7 +108,7 @@ namespace Fields.AI
         int Nearest(bool inFront, bool slow)
         {
             int best = -1;
-            float bestDistance = TargetRange;
+            float bestDistance = float.MaxValue;
             List<Actor> actors = game.actorEngine.Actors;
             for (int i = 0; i < actors.Count; i++)
             {
@@ -126,11 +126,12 @@ namespace Fields.AI
 
         /// <summary>
         /// Friendlies target enemies and targetable props, enemies target friendlies, and every
-        /// other alignment targets nothing.
+        /// other alignment targets nothing; always within range.
         /// </summary>
         internal bool CanTarget(Actor a)
         {
-            if (a == actor || a.shot || a.Dead || !a.Targetable)
+            if (a == actor || a.shot || a.Dead || !a.Targetable ||
+                Vector3.Distance(a.position, actor.position) >= TargetRange)
                 return false;
             string other = a.Automation.Alignment;
             if (Alignment == "friendly")
