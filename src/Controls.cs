@@ -222,7 +222,7 @@ namespace Fields
             if (!NoShoot)
             {
                 if (gamePadState.Buttons.RightShoulder == ButtonState.Pressed &&
-                    Player.Reloading)
+                    !Player.Reloading)
                 {
                     Player.Action("reload");
                 }
