@@ -1,0 +1,124 @@
+// Skinned animation through the game's actors: roll, getting up, and the run clips.
+using System;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+namespace Fields.Tests
+{
+    public class SkinningTests
+    {
+        static readonly Vector3 Head = new Vector3(0, 10, 0);
+
+        /// <summary>Whether the skin transform moves a vertex at head height out of its bind place.</summary>
+        static bool Moves(Matrix skin)
+        {
+            return Vector3.Distance(Vector3.Transform(Head, skin), Head) > 0.1f;
+        }
+
+        /// <summary>Plays the Tutorial with a player clone placed beside player one.</summary>
+        static Actor PlayWithClone(Action<Actor> start, Action<TestGame, Actor> frame, int frames)
+        {
+            Actor actor = null;
+            bool story = false;
+            TestGame game = new TestGame();
+            game.AfterUpdate = g =>
+            {
+                // Actors run after the opening story, which pauses them.
+                story |= g.CutSceneManager.PauseActors;
+                if (!story || g.CutSceneManager.PauseActors)
+                    return;
+                if (actor == null)
+                {
+                    actor = g.actorEngine.AddActor("Player", g.actorEngine.Actors[0].position + new Vector3(100, 0, 0));
+                    start(actor);
+                }
+                else
+                    frame(g, actor);
+            };
+            // StartTutorial's second A only reveals the opening text; this one closes it.
+            game.Play(TestGame.StartTutorial + "press A\nwait " + frames + "\n");
+            return actor;
+        }
+
+        [Fact]
+        public void RollTipsTorsoAndHipsThenEndsDuckingTurnedRoundInTheBindPose()
+        {
+            int tipped = 0;
+            Actor actor = PlayWithClone(a =>
+            {
+                a.RollDirection = MathHelper.Pi;
+                a.Action("roll");
+            }, (g, a) =>
+            {
+                Matrix[] skin = a.animationPlayer.GetSkinTransforms();
+                if (a.CurrentAction == "roll" && Moves(skin[2]) && Moves(skin[3]) && Moves(skin[4]))
+                    tipped++;
+            }, 60);
+
+            Assert.True(tipped > 20, "tipped in " + tipped + " frames");
+            Assert.Equal("duck", actor.CurrentAction);
+            Assert.Equal(MathHelper.Pi, actor.rotationY, 3);
+            Matrix[] after = actor.animationPlayer.GetSkinTransforms();
+            for (int bone = 0; bone < after.Length; bone++)
+                Assert.False(Moves(after[bone]), "bone " + bone + " still manipulated");
+        }
+
+        [Fact]
+        public void KnockedDownActorGetsUpThroughTheStandClipAndStopsAfter900ms()
+        {
+            int standing = 0;
+            Actor actor = PlayWithClone(a =>
+            {
+                // Knocked sideways, as the twister first grabs an actor.
+                a.ragDoll.Reset();
+                a.ragDoll.Relax = true;
+                for (int i = 0; i < 3; i++)
+                    a.ragDoll.Parts[i].AddForce(Vector3.Right, 100);
+            }, (g, a) =>
+            {
+                if (a.CurrentAction == "stand")
+                {
+                    Assert.Equal("Stand", a.animationPlayer.CurrentClip.Name);
+                    standing++;
+                }
+            }, 240);
+
+            Assert.InRange(standing * 1000 / 60, 900, 1000);
+            Assert.Equal("stop", actor.CurrentAction);
+            Assert.Equal("Idle", actor.animationPlayer.CurrentClip.Name);
+            Assert.False(actor.ragDoll.Relax);
+        }
+
+        [Fact]
+        public void RunClipKeepsItsTimeAcrossTheRun2SwitchLoopsAndFollowsItsKeyframes()
+        {
+            int frames = 0, wraps = 0;
+            double last = -1;
+            PlayWithClone(a =>
+            {
+                a.rotationY = MathHelper.PiOver2;
+                a.Action("run");
+            }, (g, a) =>
+            {
+                // Unaimed with no target: AimGun turns Run into Run2 each frame, Friendly turns it back.
+                g.Unaimed = true;
+                if (a.CurrentAction != "run" || last < 0)
+                {
+                    last = a.CurrentAction == "run" ? a.animationPlayer.CurrentTime.TotalMilliseconds : -1;
+                    return;
+                }
+                double time = a.animationPlayer.CurrentTime.TotalMilliseconds;
+                Assert.Equal("Run2", a.animationPlayer.CurrentClip.Name);
+                Assert.InRange((time - last + 800) % 800, 20, 26);
+                Assert.Equal(time < 400, Moves(a.animationPlayer.GetSkinTransforms()[5]));
+                if (time < last)
+                    wraps++;
+                last = time;
+                frames++;
+            }, 80);
+
+            Assert.True(frames > 60, "ran " + frames + " frames");
+            Assert.True(wraps >= 1);
+        }
+    }
+}
