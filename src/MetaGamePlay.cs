@@ -38,8 +38,9 @@ namespace Fields
             // Dying goes on past the last life, but the tally tests for exactly none left.
             if (LivesLeft < 0)
                 LivesLeft = 0;
-            // CameraControl leaves the death view by itself once player one is up again.
-            if (game.Players[0].shot && game.cameraControl.Mode == "normal")
+            // CameraControl leaves the death view by itself once player one is up again. With two
+            // players its normal view follows player two while player one is down.
+            if (!game.TwoPlayer && game.Players[0].shot && game.cameraControl.Mode == "normal")
                 game.cameraControl.Mode = "die";
         }
     }
