@@ -53,7 +53,10 @@ namespace Fields.AI
             else
                 StartTargetTimer(500);
 
-            Vector3 toPost = game.Players[0].position + post - actor.position;
+            // Kept inside the Z edges, where a post beyond them would hold the member running.
+            Vector3 toPost = game.Players[0].position + post;
+            toPost.Z = MathHelper.Clamp(toPost.Z, 190, 570);
+            toPost -= actor.position;
             toPost.Y = 0;
             if (toPost.Length() > 60)
             {
