@@ -22,6 +22,10 @@ namespace Fields
             this.direction = direction;
             this.game = game;
             blast = new FireBlast(game);
+            // Added here, on the main thread: added from a worker's Update it would race the
+            // engine's Draw over the same list.
+            blast.Initialize(position - direction*100, -direction);
+            game.particleEngine.AddFireBlast(blast);
             model = game.particleEngine.RocketModel;
             transforms = game.particleEngine.RocketTransforms;
         }
@@ -49,8 +53,8 @@ namespace Fields
         {
             float dt = game.Fields.GetElapsedTime(ref position);
 
-            // Orientation and the trailing blast are set up on the first update only, since
-            // direction never changes afterwards.
+            // Orientation is set up on the first update only, since direction never changes
+            // afterwards.
             if (!rotated)
             {
                 float rotY = (float)Math.Atan2(direction.X, direction.Z);
@@ -64,10 +68,6 @@ namespace Fields
 
                 rotation = Matrix.CreateRotationX(rotX) * Matrix.CreateRotationY(rotY);
                 rotated = true;
-
-                blast.Initialize(position - direction*100, -direction);
-                game.particleEngine.AddFireBlast(blast);
-
             }
 
             position += direction * fly_speed * dt;

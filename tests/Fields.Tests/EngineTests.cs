@@ -13,8 +13,6 @@ namespace Fields.Tests
 {
     public class EngineTests
     {
-        // TestGame.StartTutorial's second A only reveals the whole opening text; this A closes it.
-        const string PlayOn = TestGame.StartTutorial + "press A\nwait 5\n";
 
         [Fact]
         public void GameplayFrameShowsLifeBarMessagesCutSceneTextAndTheBossMeterOnceTheBossIsFound()
@@ -30,7 +28,7 @@ namespace Fields.Tests
                     p.position.Y = g.terrain.GetFineHeight(p.position);
                 }
             };
-            string screen = game.Play(PlayOn + "wait 30\nwait 70\nwait 60\n");
+            string screen = game.Play(TestGame.StartTutorial + "wait 30\nwait 70\nwait 60\n");
             int last = screen.LastIndexOf("frame ");
             string before = screen.Substring(0, last), after = screen.Substring(last);
 
@@ -120,7 +118,7 @@ namespace Fields.Tests
                     enemy.position.Y = g.terrain.GetFineHeight(enemy.position);
                 }
             };
-            game.Play(PlayOn + "stick 1 0\nwait 5\nstick 0 0\nwait 5\n"
+            game.Play(TestGame.StartTutorial + "stick 1 0\nwait 5\nstick 0 0\nwait 5\n"
                 + "trigger right 1\nwait 20\ntrigger right 0\nwait 2\ntrigger right 1\nwait 20\n");
 
             // Two pulls of the trigger, two shots; the enemy goes down at the first or the second.
@@ -150,7 +148,7 @@ namespace Fields.Tests
                     killed = g.Frames;
                 }
             };
-            game.Play(PlayOn + string.Concat(Enumerable.Repeat("wait 19\npress Start\n", 4)));
+            game.Play(TestGame.StartTutorial + string.Concat(Enumerable.Repeat("wait 19\npress Start\n", 4)));
 
             Assert.Equal(4, deaths);
             Assert.Equal(4, game.MetaGamePlay.LivesUsed);
@@ -174,7 +172,7 @@ namespace Fields.Tests
                 else if (g.Frames == 121 || g.Frames == 141)
                     modes.Add(g.cameraControl.Mode);
             };
-            game.Play(PlayOn + "wait 15\npress Start\npress Start 1\nwait 10\n");
+            game.Play(TestGame.StartTutorial + "wait 15\npress Start\npress Start 1\nwait 10\n");
 
             Assert.Equal(new[] { "die", "normal" }, modes);
             Assert.True(game.TwoPlayer);
@@ -191,21 +189,21 @@ namespace Fields.Tests
                     return;
                 List<Actor> a = g.actorEngine.Actors;
                 Vector3 origin = new Vector3(7000, 0, 400);
-                // Enemies 3 (near), 4 (far) and 5 (near, but friendly) all patrol, so each would take a call.
+                // Enemies 1 (near), 2 (far) and 3 (near, but friendly) all patrol, so each would take a call.
                 float[] xs = { 7100, 7600, 6900 };
-                for (int i = 3; i < 6; i++)
+                for (int i = 1; i < 4; i++)
                 {
-                    a[i].position = new Vector3(xs[i - 3], 0, 400);
+                    a[i].position = new Vector3(xs[i - 1], 0, 400);
                     a[i].Automation.SetBehaviour("patrol");
                     a[i].TargetedActor = -1;
                 }
-                a[5].Automation.Alignment = "friendly";
-                g.actorEngine.BroadcastEvent("call", "1", "enemy", origin, 500);
-                targets = new[] { a[3].TargetedActor, a[4].TargetedActor, a[5].TargetedActor };
+                a[3].Automation.Alignment = "friendly";
+                g.actorEngine.BroadcastEvent("call", "0", "enemy", origin, 500);
+                targets = new[] { a[1].TargetedActor, a[2].TargetedActor, a[3].TargetedActor };
             };
-            game.Play(PlayOn + "wait 10\n");
+            game.Play(TestGame.StartTutorial + "wait 10\n");
 
-            Assert.Equal(new[] { 1, -1, -1 }, targets);
+            Assert.Equal(new[] { 0, -1, -1 }, targets);
         }
 
         [Fact]
@@ -221,10 +219,12 @@ namespace Fields.Tests
                 List<Actor> a = g.actorEngine.Actors;
                 if (g.Frames == 120)
                 {
-                    // Tutorial: 0 player, 1-2 contraptions (no AI), 3-5 enemies, AI off so
-                    // nothing retargets by itself.
-                    for (int i = 3; i < 6; i++)
+                    // Tutorial: 0 player, 1-3 enemies with their AI off so nothing retargets
+                    // by itself, 4-5 props without AI.
+                    for (int i = 1; i < 4; i++)
                         a[i].Automation.currentBehaviour = null;
+                    g.actorEngine.AddActor("Contraption", new Vector3(5700, -179, 300));
+                    g.actorEngine.AddActor("Contraption", new Vector3(5750, -179, 500));
                     int[] target = { -1, 4, 3, 2, 2, 4 };
                     for (int i = 1; i < 6; i++)
                     {
@@ -238,7 +238,7 @@ namespace Fields.Tests
                 else if (g.Frames == 121)
                     after = targetOf.Keys.Where(k => k != removed).ToDictionary(k => k, k => k.TargetedActor);
             };
-            game.Play(PlayOn + "wait 10\n");
+            game.Play(TestGame.StartTutorial + "wait 10\n");
 
             List<Actor> actors = game.actorEngine.Actors;
             Assert.Equal(countBefore - 1, actors.Count);
@@ -259,9 +259,8 @@ namespace Fields.Tests
             {
                 if (g.Frames != 120)
                     return;
-                first = g.actorEngine.Actors[1];
-                second = g.actorEngine.Actors[2];
-                second.position = first.position;
+                first = g.actorEngine.AddActor("Contraption", new Vector3(5700, -179, 300));
+                second = g.actorEngine.AddActor("Contraption", first.position);
                 // Not targetable still collides: shots thud on scenery.
                 first.Targetable = false;
                 Vector3 probe = first.position + first.boundingSphere.Center;
@@ -269,7 +268,7 @@ namespace Fields.Tests
                 hitIgnoring = g.actorEngine.Collide(probe, Vector3.Left, first, 0);
                 miss = g.actorEngine.Collide(probe + new Vector3(0, 0, 500), Vector3.Left, null, 0);
             };
-            game.Play(PlayOn + "wait 10\n");
+            game.Play(TestGame.StartTutorial + "wait 10\n");
 
             Assert.Same(first, hit);
             Assert.Same(second, hitIgnoring);

@@ -65,7 +65,7 @@ namespace Fields.Tests
                 if (g.Level == "Tutorial" && g.Frames > 110 && !g.CutSceneManager.InCutScene && g.Players[0].position.X < 9000)
                     g.Players[0].position.X = 9200;
             };
-            string screen = game.Play(TestGame.StartTutorial + "press A\nwait 80\npress A\nwait 5\n");
+            string screen = game.Play(TestGame.StartTutorial + "wait 75\npress A\nwait 5\n");
 
             Assert.Contains("text: Tutorial Complete!", screen);
             Assert.Equal("Home", game.Level);
@@ -171,7 +171,7 @@ namespace Fields.Tests
                     played++;
                 last = g.MetaGamePlay.Timer;
             };
-            string screen = game.Play(TestGame.StartTutorial + "press A\nwait 5\npress Start\nwait 5\npress A\nwait 5\n"
+            string screen = game.Play(TestGame.StartTutorial + "press Start\nwait 5\npress A\nwait 5\n"
                 + "press Back\nwait 5\npress DPadDown\npress A\nwait 3\n");
 
             Assert.Contains("text: Resume\ntext: Main Menu\n", screen);

@@ -35,8 +35,7 @@ namespace Fields.Tests
                 else
                     frame(g, actor);
             };
-            // StartTutorial's second A only reveals the opening text; this one closes it.
-            game.Play(TestGame.StartTutorial + "press A\nwait " + frames + "\n");
+            game.Play(TestGame.StartTutorial + "wait " + frames + "\n");
             return actor;
         }
 

@@ -9,9 +9,10 @@ namespace Fields.Tests
     public class TestGame : FieldsGame
     {
         /// <summary>
-        /// Presses A on "Start Game" and continues past the Tutorial's opening story, so play is on.
+        /// Presses A on "Start Game", then A to show the whole of the Tutorial's opening story and A
+        /// to close it, so play is on.
         /// </summary>
-        public const string StartTutorial = "wait 2\npress A\nwait 100\npress A\nwait 5\n";
+        public const string StartTutorial = "wait 2\npress A\nwait 100\npress A\nwait 5\npress A\nwait 5\n";
 
         public int Frames;
         public Action<TestGame> AfterUpdate;
