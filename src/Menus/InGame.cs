@@ -22,7 +22,11 @@ namespace Fields.Menus
         {
             InMenu = false;
             if (items[selected] == "Main Menu")
+            {
+                // The title's own song starts only once, so the level's song would play on.
+                game.audioEngine.StopMusic();
                 game.MainMenu.Start();
+            }
         }
     }
 }

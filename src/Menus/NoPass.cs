@@ -39,7 +39,10 @@ namespace Fields.Menus
                 game.levelClass.SkipIntro();
             }
             else
+            {
+                game.audioEngine.StopMusic();
                 game.MainMenu.Start();
+            }
         }
 
         public override void Draw()
