@@ -295,6 +295,14 @@ namespace Fields
 
                 rollReset = true;
             }
+            else if (Player.CurrentAction == "duck" && rollReset &&
+                gamePadState.ThumbSticks.Left.Length() > 0.3f)
+            {
+                // One roll per duck: standing up re-arms it.
+                Player.RollDirection = (float)Math.Atan2(x, y);
+                Player.Action("roll");
+                rollReset = false;
+            }
 
            
 

@@ -54,7 +54,10 @@ namespace Fields.AI
                 }
             }
 
-            target = actor.TargetedActor == -1 ? null : game.actorEngine.Actors[actor.TargetedActor];
+            // With no target index the actor keeps the one it had: null means none yet, and a
+            // target that went down still reads as shot.
+            if (actor.TargetedActor != -1)
+                target = game.actorEngine.Actors[actor.TargetedActor];
             if (target != null)
             {
                 tangent = target.position - actor.position;

@@ -23,8 +23,6 @@ namespace Fields.LevelCode
             bossTrigger = 10500;
             music = "Desert";
             nextLevel = "Jungle";
-
-            game.particleEngine.AddTwister(new Vector3(2000, -180, 400));
         }
 
         public override void Update(GameTime gameTime)

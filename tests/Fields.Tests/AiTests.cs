@@ -172,6 +172,36 @@ namespace Fields.Tests
         }
 
         [Fact]
+        public void NinjaMovingInWhoseTargetIsShotAndLostReturns()
+        {
+            Actor ninja = null;
+            float distanceAtShot = 0;
+            Play("Night", "wait 200\n", (g, f) =>
+            {
+                ninja = A(g, 2);
+                Actor p = g.Players[0];
+                if (f == 1)
+                {
+                    Place(g, ninja, p.position.X + 700, p.position.Z);
+                    ninja.rotationY = -MathHelper.PiOver2;
+                }
+                // Past the 1.5 s gathering the ninja is moving in; then the player goes down and a
+                // retarget finds nobody.
+                if (f == 100)
+                {
+                    distanceAtShot = Vector3.Distance(ninja.position, p.position);
+                    p.Life = 0;
+                    p.Action("shot");
+                    ninja.Automation.NextTarget();
+                }
+            });
+            Assert.InRange(distanceAtShot, 100, 650);
+            Assert.Equal(-1, ninja.TargetedActor);
+            Assert.Equal(1.6f, ninja.rotationY);
+            Assert.Equal("run", ninja.CurrentAction);
+        }
+
+        [Fact]
         public void DesertBossFacesThePlayerAndCallsThePlague()
         {
             Actor boss = null;

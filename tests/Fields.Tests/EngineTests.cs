@@ -128,6 +128,31 @@ namespace Fields.Tests
         }
 
         [Fact]
+        public void StickWhileDuckingRollsThePlayerThatWayOnceUntilTheyStandUp()
+        {
+            TestGame game = new TestGame();
+            List<string> actions = new List<string>();
+            float startX = 0, rollEndX = 0;
+            game.AfterUpdate = g =>
+            {
+                if (g.Players.Count == 0)
+                    return;
+                Actor p = g.Players[0];
+                if (actions.Count == 0 || actions[actions.Count - 1] != p.CurrentAction)
+                    actions.Add(p.CurrentAction);
+                if (p.CurrentAction == "duck" && !actions.Contains("roll"))
+                    startX = p.position.X;
+                if (p.CurrentAction == "roll")
+                    rollEndX = p.position.X;
+            };
+            game.Play(TestGame.StartTutorial + "hold B\nwait 5\nstick 1 0\nwait 40\nstick 0 0\nwait 2\nstick 1 0\nwait 40\n");
+
+            Assert.Equal(new[] { "duck", "roll", "duck" }, actions.SkipWhile(a => a != "duck"));
+            Assert.True(rollEndX > startX + 50);
+            Assert.Equal("duck", game.Players[0].CurrentAction);
+        }
+
+        [Fact]
         public void MetaGamePlayCountsLevelTimeAndLivesUsedAndLeftNeverBelowZero()
         {
             TestGame game = new TestGame();
