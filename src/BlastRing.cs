@@ -1,10 +1,12 @@
-// The shock ring of a big bomb: flames thrown out flat along the ground from the blast.
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// The shock ring of a big bomb: flames thrown out flat along the ground from the blast.
+    /// </summary>
     class BlastRing : ParticleParent
     {
         const int count = 200;

@@ -1,9 +1,11 @@
-// A one-shot burst of earth thrown up and out from a point, made of Dirt particles.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// A one-shot burst of earth thrown up and out from a point, made of Dirt particles.
+    /// </summary>
     class DirtCloud : ParticleParent
     {
         const int count = 60;

@@ -1,8 +1,11 @@
-// A camp fire: a flame emitter fixed at one point, rising, that burns until the level restarts.
 using Microsoft.Xna.Framework;
 
 namespace Fields
 {
+    /// <summary>
+    /// A camp fire: a flame emitter fixed at one point, rising, that burns until the level
+    /// restarts.
+    /// </summary>
     class Fire : FireBlast
     {
         public Fire(Vector3 position, int count, FieldsGame game)

@@ -1,9 +1,11 @@
-// A flame emitter at a movable point spraying along a direction: the exhaust of a rocket.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// A flame emitter at a movable point that sprays along a direction: the exhaust of a rocket.
+    /// </summary>
     public class FireBlast : ParticleParent
     {
         const int spawnPerUpdate = 4;

@@ -1,9 +1,12 @@
-// One flame of an Explosion: flies straight in local time and fades to nothing over its life.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// One flame of an Explosion, which flies straight in local time and fades to nothing over its
+    /// life.
+    /// </summary>
     class Flame
     {
         FieldsGame game;
@@ -20,7 +23,8 @@ namespace Fields
         }
 
         /// <summary>
-        /// rotation and mult would only turn the sprite, which a point sprite cannot show.
+        /// A flame is a point sprite, which always faces the camera upright, so rotation and mult
+        /// leave it as it is.
         /// </summary>
         public void Initialize(float velocity, float a, Vector3 position, Vector3 direction, float lifespan, float rotation, float mult)
         {
@@ -50,8 +54,8 @@ namespace Fields
         }
 
         /// <summary>
-        /// Draws point sprites as Explosion.Draw does: additive flames, or alpha-blended sprites
-        /// that write depth.
+        /// Draws point sprites: additive for flames, which glow over what is behind them, or
+        /// alpha-blended with depth writes for dust, rain, grass and the plague, which hide it.
         /// </summary>
         public static void DrawSprites(FieldsGame game, Effect effect, VertexPositionColor[] sprites, int count, bool additive)
         {

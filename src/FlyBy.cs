@@ -1,6 +1,8 @@
-// Type of the Jungle level's unused list of fly-pasts; the code gives it no members.
 namespace Fields
 {
+    /// <summary>
+    /// One fly-past of the Jungle level, which keeps a list of them but never fills it.
+    /// </summary>
     class FlyBy
     {
     }

@@ -1,9 +1,11 @@
-// Rocks thrown up from a point that fall in local time, come to rest on the ground and vanish.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// Rocks thrown up from a point that fall in local time, come to rest on the ground and vanish.
+    /// </summary>
     class FlyingRocks : ParticleParent
     {
         const int count = 8;

@@ -1,10 +1,12 @@
-// A row of grass tufts at one depth, kept within 800 units either side of the camera.
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// A row of grass tufts at one depth, kept within 800 units either side of the camera.
+    /// </summary>
     public class GrassField : ParticleParent
     {
         const float width = 1600;
@@ -15,7 +17,8 @@ namespace Fields
         Texture2D texture;
 
         /// <summary>
-        /// depth is the Z of the row. The flag's meaning is not known; every caller passes false.
+        /// depth is the Z of the row. Every row in the Jungle is plain swaying grass, so flag
+        /// changes nothing.
         /// </summary>
         public GrassField(string textureName, int count, float depth, bool flag, FieldsGame game)
         {

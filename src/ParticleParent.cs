@@ -1,6 +1,8 @@
-// Base of every particle effect that ParticleEngine queues on its workers and draws.
 namespace Fields
 {
+    /// <summary>
+    /// Base of every particle effect that ParticleEngine queues on its workers and draws.
+    /// </summary>
     public class ParticleParent
     {
         public bool Dead;

@@ -1,9 +1,12 @@
-// A beam from origin toward target that strikes the first shield or actor on its way once, then fades.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// A beam from origin toward target that strikes the first shield or actor in its way once,
+    /// then fades.
+    /// </summary>
     class Phaser : ParticleParent
     {
         const float lifeSpan = 500, maxStep = 10f;

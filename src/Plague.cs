@@ -1,4 +1,3 @@
-// A swarm that sweeps along X in local time and bites the players it passes who are not ducking.
 using System;
 using Fields.Actors;
 using Microsoft.Xna.Framework;
@@ -6,10 +5,14 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// A swarm that sweeps along X in local time and bites the players it passes who are not
+    /// ducking.
+    /// </summary>
     public class Plague : ParticleParent
     {
         const int count = 200;
-        // Units per ms: the rate DuckPlague times its ducking by (5.7 ms per unit).
+        // Units per ms: a unit per 5.7 ms, the pace enemies and crew time their ducking to.
         const float speed = 1 / 5.7f;
         const float halfWidth = 100, halfDepth = 250, reach = 2500;
 

@@ -1,9 +1,12 @@
-// Rain falling around the camera in local time; once MakeRain is off, landed drops are not renewed.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// Rain falling around the camera in local time; once MakeRain is off, landed drops are not
+    /// renewed.
+    /// </summary>
     public class Rain : ParticleParent
     {
         const float speed = 1.2f, top = 600, halfWidth = 1200;

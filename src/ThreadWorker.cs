@@ -1,10 +1,12 @@
-// Background thread that runs the Update of the particles queued on it, once per Go.
 using System;
 using System.Collections.Generic;
 using System.Threading;
 
 namespace Fields
 {
+    /// <summary>
+    /// A background thread that runs the Update of the particles queued on it, once per Go.
+    /// </summary>
     class ThreadWorker
     {
         public Queue<ParticleParent> workQueue = new Queue<ParticleParent>();
@@ -18,7 +20,8 @@ namespace Fields
 
         public ThreadWorker(int core)
         {
-            // core names an Xbox 360 hardware thread; elsewhere the system places the thread.
+            // core numbers the worker's own hardware thread on the Xbox 360, away from the main
+            // thread's; on a PC the system spreads the workers over the cores itself.
             Thread thread = new Thread(Run);
             thread.IsBackground = true;
             thread.Start();

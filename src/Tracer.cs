@@ -1,10 +1,13 @@
-// A shot: flies along its line in local time and stops at the ground, a shield or an actor.
 using Fields.Actors;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields
 {
+    /// <summary>
+    /// A shot that flies along its line in local time and stops at the ground, a shield or an
+    /// actor.
+    /// </summary>
     public class Tracer : ParticleParent
     {
         const float speed = 2f, range = 2000f, maxStep = 10f;

@@ -1,10 +1,12 @@
-// Per-actor AI holder: alignment, targeting and the behaviour chosen by name.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 namespace Fields.AI
 {
+    /// <summary>
+    /// An actor's AI: its alignment, its target, and the behaviour it runs, chosen by name.
+    /// </summary>
     public class Automation
     {
         /// <summary>

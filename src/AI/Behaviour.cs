@@ -1,9 +1,12 @@
-// Base of every behaviour: target geometry, retarget and shot timers, turning and sight tests.
 using System;
 using Microsoft.Xna.Framework;
 
 namespace Fields.AI
 {
+    /// <summary>
+    /// Base of every AI behaviour: where the target lies, the retarget and shot timers, turning,
+    /// and line-of-sight tests.
+    /// </summary>
     public class Behaviour
     {
         /// <summary>

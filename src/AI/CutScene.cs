@@ -1,9 +1,12 @@
-// Player behaviour for cut scenes: walks a two-waypoint route, stops and turns to a final angle.
 using System;
 using Microsoft.Xna.Framework;
 
 namespace Fields.AI
 {
+    /// <summary>
+    /// The player's behaviour in cut scenes: walks a route of two waypoints, stops, and turns to a
+    /// final angle.
+    /// </summary>
     public class CutScene : Behaviour
     {
         public Vector3 waypoint1;

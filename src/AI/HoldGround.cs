@@ -1,9 +1,11 @@
-// Stationary shooter: turns to its target and fires with line of sight.
 using System;
 using Microsoft.Xna.Framework;
 
 namespace Fields.AI
 {
+    /// <summary>
+    /// Stationary shooter that turns to its target and fires while it has line of sight.
+    /// </summary>
     public class HoldGround : Behaviour
     {
         public HoldGround(Automation automation, Actor actor, FieldsGame game)

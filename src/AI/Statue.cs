@@ -1,8 +1,10 @@
-// Does nothing: stands still without a target.
 using System;
 
 namespace Fields.AI
 {
+    /// <summary>
+    /// Stands still without a target and does nothing.
+    /// </summary>
     public class Statue : Behaviour
     {
         public Statue(Automation automation, Actor actor, FieldsGame game)

@@ -1,9 +1,12 @@
-// Crew member: keeps a formation post beside player one, shoots enemies, ducks the plague.
 using System;
 using Microsoft.Xna.Framework;
 
 namespace Fields.AI
 {
+    /// <summary>
+    /// Crew member that keeps a post in formation beside player one, shoots enemies and ducks the
+    /// plague.
+    /// </summary>
     public class Support : Behaviour
     {
         Vector3 post;
@@ -28,7 +31,8 @@ namespace Fields.AI
         {
             if (eventName == "blocked" && detail == "land")
                 actor.Action("jump");
-            // Timed like DuckPlague, so the duck meets the swarm on its way toward -X.
+            // The swarm comes toward -X at a unit per 5.7 ms: the member goes down half a second
+            // before it arrives and stays down 5 s.
             if (eventName == "plague")
                 plagueTimer = (float.Parse(detail) - actor.position.X) * 5.7f + 4500;
         }

@@ -1,9 +1,11 @@
-// Melee chase: runs at its target and strikes once within 100 units.
 using System;
 using Microsoft.Xna.Framework;
 
 namespace Fields.AI
 {
+    /// <summary>
+    /// Melee fighter that runs at its target and strikes it from within 100 units.
+    /// </summary>
     public class SwordAttack : Behaviour
     {
         public SwordAttack(Automation automation, Actor actor, FieldsGame game)
@@ -34,7 +36,7 @@ namespace Fields.AI
 
             actor.IdleTime = 0;
             Turn(targetRotation);
-            // Stands inside 50 units and closes in beyond, as NinjaSwarm's fight mode does.
+            // Stands inside 50 units, so it does not run through its target, and closes in beyond.
             if (tangent.Length() < 50)
                 actor.Action("stop");
             else

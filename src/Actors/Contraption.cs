@@ -1,9 +1,11 @@
-// Unskinned prop; an Explosive one blows up when shot.
 using System;
 using Microsoft.Xna.Framework;
 
 namespace Fields.Actors
 {
+    /// <summary>
+    /// An unskinned prop; an Explosive one blows up when shot.
+    /// </summary>
     public class Contraption : Actor
     {
         public bool Explosive;

@@ -1,9 +1,12 @@
-// Stone warrior: a statue until the RocketBoss wakes it; a rocket blows it apart.
 using System;
 using Microsoft.Xna.Framework;
 
 namespace Fields.Actors
 {
+    /// <summary>
+    /// Stone warrior that stands as a statue until the RocketBoss wakes it; a rocket blows it
+    /// apart.
+    /// </summary>
     public class TerraCotta : Enemy
     {
         protected override void InitParams()

@@ -1,9 +1,12 @@
-// A boss's immunity shell; the boss itself checks On, the field only shows it fading on and off.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields.Fields
 {
+    /// <summary>
+    /// A boss's immunity shell. The boss itself checks On; the field only shows the shell fading on
+    /// and off.
+    /// </summary>
     public class ImmuneField : Field
     {
         public bool On = true;

@@ -1,9 +1,12 @@
-// A perspex cube that blocks everything while closed; Turn opens it toward RotationY, then it closes.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields.Fields
 {
+    /// <summary>
+    /// A perspex cube that blocks everything while closed; Turn opens it toward RotationY, and then
+    /// it closes again.
+    /// </summary>
     public class ShieldCube : Field
     {
         /// <summary>
@@ -52,7 +55,8 @@ namespace Fields.Fields
         }
 
         /// <summary>
-        /// The cube model with the shield effect on every part, as PortalField loads it.
+        /// The cube model with the shield effect on every part: every field shows as a glowing
+        /// cube, like the portal.
         /// </summary>
         internal static Model LoadModel(FieldsGame game)
         {
@@ -64,7 +68,8 @@ namespace Fields.Fields
         }
 
         /// <summary>
-        /// Draws a shield model additively without depth writes, as PortalField.Draw does.
+        /// Draws a field's cube additively without depth writes, so it glows over the scene and
+        /// over the other fields.
         /// </summary>
         internal static void DrawModel(FieldsGame game, Model model, Matrix world, Vector4 color, float lifeTime)
         {

@@ -1,9 +1,11 @@
-// The red ninjas' field: FieldEngine doubles ninja time inside its Radius.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields.Fields
 {
+    /// <summary>
+    /// The red ninjas' field: inside its Radius FieldEngine runs ninja time at double speed.
+    /// </summary>
     public class SpeedField : Field
     {
         Model cube;

@@ -1,9 +1,12 @@
-// The time bubble: FieldEngine runs time at 7% inside its Radius; it ends itself after a while.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields.Fields
 {
+    /// <summary>
+    /// The time bubble: inside its Radius FieldEngine runs time at 7% speed, and after five seconds
+    /// it ends itself.
+    /// </summary>
     public class TemporalField : Field
     {
         // A bomb triggers a field at the player's feet from up to 450 away, so the bubble must

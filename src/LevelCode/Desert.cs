@@ -1,9 +1,12 @@
-// Desert level: a twister, worms rising under the player, and a boss whose plague must be ducked.
 using Microsoft.Xna.Framework;
 using Fields.Actors;
 
 namespace Fields.LevelCode
 {
+    /// <summary>
+    /// The Desert level: a twister, worms rising under the player, and a boss whose plague must be
+    /// ducked.
+    /// </summary>
     public class Desert : LevelClass
     {
         float wormTimer = 6000;

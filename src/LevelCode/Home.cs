@@ -1,8 +1,11 @@
-// First level, the city: the crew joins here and the Commander waits behind his shield cube.
 using Microsoft.Xna.Framework;
 
 namespace Fields.LevelCode
 {
+    /// <summary>
+    /// The first level, in the city: the crew joins here, and the Commander waits behind his shield
+    /// cube.
+    /// </summary>
     public class Home : LevelClass
     {
         public Home(FieldsGame game)

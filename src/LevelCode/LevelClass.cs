@@ -1,9 +1,12 @@
-// Base of the level scripts: boss meter, needed score, and the standard intro and boss ending.
 using Microsoft.Xna.Framework;
 using Fields.AI;
 
 namespace Fields.LevelCode
 {
+    /// <summary>
+    /// Base of the level scripts: the boss meter, the needed score, and the standard intro and boss
+    /// ending.
+    /// </summary>
     public class LevelClass
     {
         protected FieldsGame game;

@@ -1,8 +1,10 @@
-// Night level: the light fades on the way to the ninja boss, who fights best in the dark.
 using Microsoft.Xna.Framework;
 
 namespace Fields.LevelCode
 {
+    /// <summary>
+    /// The Night level: the light fades on the way to the ninja boss, who fights best in the dark.
+    /// </summary>
     public class Night : LevelClass
     {
         Vector3 light = new Vector3(0.5f, 0.5f, 0.6f);

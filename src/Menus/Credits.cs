@@ -1,4 +1,3 @@
-// Closing credits: lines rise up a black screen until they are gone or A, B or Start is pressed.
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -6,6 +5,10 @@ using Microsoft.Xna.Framework.Input;
 
 namespace Fields.Menus
 {
+    /// <summary>
+    /// The closing credits: lines rise up a black screen until they are gone or A, B or Start is
+    /// pressed.
+    /// </summary>
     public class Credits : SelectorControl
     {
         public bool Done;

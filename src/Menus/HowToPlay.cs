@@ -1,15 +1,17 @@
-// The controls page, drawn over the title screen until A or B.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace Fields.Menus
 {
+    /// <summary>
+    /// The controls page, drawn over the title screen until A or B is pressed.
+    /// </summary>
     public class HowToPlay : SelectorControl
     {
         public bool Showing;
         SpriteFont font;
-        // As Controls reads the pad.
+        // The controls as play reads them.
         string[] lines = {
             "Left Stick - Turn, push fully to run",
             "A - Jump",

@@ -1,8 +1,10 @@
-// Pause menu: resume play, or leave for the title screen.
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Fields.Menus
 {
+    /// <summary>
+    /// The pause menu: resume play, or leave for the title screen.
+    /// </summary>
     public class InGame : Menu
     {
         public InGame(FieldsGame game)

@@ -1,10 +1,13 @@
-// Shown when a level ends below its needed score: play the level again or leave for the title.
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 namespace Fields.Menus
 {
+    /// <summary>
+    /// Shown when a level ends below its needed score: play the level again, or leave for the title
+    /// screen.
+    /// </summary>
     public class NoPass : Menu
     {
         public NoPass(FieldsGame game)

@@ -1,4 +1,3 @@
-// The AI: each behaviour job through the game's own actors, and Automation's targeting rules.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -8,6 +7,10 @@ using Fields.AI;
 
 namespace Fields.Tests
 {
+    /// <summary>
+    /// Tests of the AI: each behaviour's job through the game's own actors, and Automation's
+    /// targeting rules.
+    /// </summary>
     public class AiTests
     {
         /// <summary>

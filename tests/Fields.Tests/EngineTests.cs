@@ -1,4 +1,3 @@
-// The engines as the game runs them: drawing, sound, actors, hits, the tally counts, and ExceptionGame.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +10,10 @@ using Xunit;
 
 namespace Fields.Tests
 {
+    /// <summary>
+    /// Tests of the engines as the game runs them: drawing, sound, actors, hits, the tally counts,
+    /// and ExceptionGame.
+    /// </summary>
     public class EngineTests
     {
 

@@ -1,4 +1,3 @@
-// The levels and the screens around play: tutorial, level endings and tally, Try Again, NoPass, pause, how to play, credits.
 using System;
 using System.Linq;
 using Microsoft.Xna.Framework.GamerServices;
@@ -7,6 +6,10 @@ using Xunit;
 
 namespace Fields.Tests
 {
+    /// <summary>
+    /// Tests of the levels and the screens around play: the tutorial, level endings and the tally,
+    /// Try Again, NoPass, pause, how to play and the credits.
+    /// </summary>
     public class LevelTests
     {
         static string Repeat(string commands, int times)

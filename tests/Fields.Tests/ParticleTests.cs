@@ -1,4 +1,3 @@
-// Particles and fields in play: shots, explosions, the time, speed and immune fields, shield cubes, the plague, level effects.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -8,6 +7,10 @@ using Xunit;
 
 namespace Fields.Tests
 {
+    /// <summary>
+    /// Tests of particles and fields in play: shots, explosions, the time, speed and immune fields,
+    /// shield cubes, the plague and level effects.
+    /// </summary>
     public class ParticleTests
     {
         const string Start = "wait 2\npress A\n";

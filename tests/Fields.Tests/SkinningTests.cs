@@ -1,10 +1,13 @@
-// Skinned animation through the game's actors: roll, getting up, and the run clips.
 using System;
 using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Fields.Tests
 {
+    /// <summary>
+    /// Tests of skinned animation through the game's actors: the roll, getting up, and the run
+    /// clips.
+    /// </summary>
     public class SkinningTests
     {
         static readonly Vector3 Head = new Vector3(0, 10, 0);

@@ -1,8 +1,11 @@
-// The program's start: the title screen, in trial mode, and Start Game going into play.
 using Xunit;
 
 namespace Fields.Tests
 {
+    /// <summary>
+    /// Tests of the program's start: the title screen in trial mode, and Start Game going into
+    /// play.
+    /// </summary>
     public class StartTests
     {
         [Fact]

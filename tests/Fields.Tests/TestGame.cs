@@ -1,4 +1,3 @@
-// The game as Program runs it, driven by a pad script, with a hook that runs after each frame's Update.
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
@@ -6,6 +5,10 @@ using Fields;
 
 namespace Fields.Tests
 {
+    /// <summary>
+    /// The game as Program runs it, driven by a pad script, with a hook that runs after each
+    /// frame's Update.
+    /// </summary>
     public class TestGame : FieldsGame
     {
         /// <summary>
