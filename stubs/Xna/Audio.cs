@@ -4,8 +4,6 @@ using System.IO;
 
 namespace Microsoft.Xna.Framework.Audio
 {
-    public enum AudioStopOptions { AsAuthored, Immediate }
-
     public class SoundEffect
     {
         public string Name { get; internal set; }
@@ -47,18 +45,13 @@ namespace Microsoft.Xna.Framework.Audio
         public void PlayCue(string name) { Screen.Sound(name); }
     }
 
-    // A silent cue plays until it is stopped or disposed.
     public class Cue : IDisposable
     {
         public string Name { get; private set; }
-        public bool IsPlaying { get; private set; }
-        public bool IsStopped { get; private set; }
-        public bool IsDisposed { get; private set; }
         internal Cue(string name) { Name = name; }
-        public void Play() { IsPlaying = true; Screen.Sound(Name); }
-        public void Stop(AudioStopOptions options) { IsPlaying = false; IsStopped = true; }
+        public void Play() { Screen.Sound(Name); }
         public void Apply3D(AudioListener listener, AudioEmitter emitter) { }
-        public void Dispose() { IsPlaying = false; IsDisposed = true; }
+        public void Dispose() { }
     }
 }
 

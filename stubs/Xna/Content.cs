@@ -91,7 +91,7 @@ namespace Microsoft.Xna.Framework.Content
             foreach (XElement b in x.Elements("Bone"))
             {
                 int parent = (int?)b.Attribute("Parent") ?? -1;
-                bones.Add(new ModelBone { Name = (string)b.Attribute("Name"), Index = bones.Count, Parent = parent < 0 ? null : bones[parent], Transform = ParseMatrix((string)b.Attribute("Transform")) });
+                bones.Add(new ModelBone { Index = bones.Count, Parent = parent < 0 ? null : bones[parent], Transform = ParseMatrix((string)b.Attribute("Transform")) });
             }
             List<ModelMesh> meshes = new List<ModelMesh>();
             foreach (XElement m in x.Elements("Mesh"))

@@ -33,7 +33,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum SurfaceFormat { Color = 1 }
     public enum SpriteBlendMode { None, AlphaBlend }
     public enum SpriteSortMode { Deferred }
-    public enum SaveStateMode { None, SaveState }
+    public enum SaveStateMode { SaveState }
     public enum SpriteEffects { None }
 
     public class RenderState
@@ -117,7 +117,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void DrawIndexedPrimitives(PrimitiveType type, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
         public void DrawUserPrimitives<T>(PrimitiveType type, T[] data, int vertexOffset, int primitiveCount) where T : struct { }
         public void DrawUserIndexedPrimitives<T>(PrimitiveType type, T[] data, int vertexOffset, int numVertices, int[] indices, int indexOffset, int primitiveCount) where T : struct { }
-        public void DrawUserIndexedPrimitives<T>(PrimitiveType type, T[] data, int vertexOffset, int numVertices, short[] indices, int indexOffset, int primitiveCount) where T : struct { }
     }
 
     public abstract class Texture
@@ -204,7 +203,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(float[] value) { this.value = value; }
         public void SetValue(Vector2[] value) { this.value = value; }
         public void SetValue(Vector3 value) { this.value = value; }
-        public void SetValue(Vector3[] value) { this.value = value; }
         public void SetValue(Vector4 value) { this.value = value; }
         public void SetValue(Matrix value) { this.value = value; }
         public void SetValue(Matrix[] value) { this.value = value; }
@@ -297,7 +295,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class ModelBone
     {
-        public string Name { get; internal set; }
         public int Index { get; internal set; }
         public ModelBone Parent { get; internal set; }
         public Matrix Transform { get; set; }
@@ -368,7 +365,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public Vector3 Position;
         public Color Color;
-        public VertexPositionColor(Vector3 position, Color color) { Position = position; Color = color; }
         public static readonly VertexElement[] VertexElements = { new VertexElement(12), new VertexElement(4) };
     }
 

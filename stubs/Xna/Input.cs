@@ -20,11 +20,8 @@ namespace Microsoft.Xna.Framework.Input
         ButtonState Get(Buttons b) { return (down & b) != 0 ? ButtonState.Pressed : ButtonState.Released; }
         public ButtonState A { get { return Get(Buttons.A); } }
         public ButtonState B { get { return Get(Buttons.B); } }
-        public ButtonState X { get { return Get(Buttons.X); } }
-        public ButtonState Y { get { return Get(Buttons.Y); } }
         public ButtonState Back { get { return Get(Buttons.Back); } }
         public ButtonState Start { get { return Get(Buttons.Start); } }
-        public ButtonState LeftShoulder { get { return Get(Buttons.LeftShoulder); } }
         public ButtonState RightShoulder { get { return Get(Buttons.RightShoulder); } }
     }
 

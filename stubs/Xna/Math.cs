@@ -27,8 +27,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 Zero { get { return new Vector3(); } }
         public static Vector3 One { get { return new Vector3(1); } }
         public static Vector3 UnitX { get { return new Vector3(1, 0, 0); } }
-        public static Vector3 UnitY { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 UnitZ { get { return new Vector3(0, 0, 1); } }
         public static Vector3 Up { get { return new Vector3(0, 1, 0); } }
         public static Vector3 Down { get { return new Vector3(0, -1, 0); } }
         public static Vector3 Left { get { return new Vector3(-1, 0, 0); } }
@@ -42,7 +40,6 @@ namespace Microsoft.Xna.Framework
         public static Vector3 Normalize(Vector3 v) { v.Normalize(); return v; }
         public static void Normalize(ref Vector3 v, out Vector3 result) { result = Normalize(v); }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).Length(); }
-        public static float DistanceSquared(Vector3 a, Vector3 b) { return (a - b).LengthSquared(); }
         public static float Dot(Vector3 a, Vector3 b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
         public static Vector3 Cross(Vector3 a, Vector3 b) { return N.V(Num.Vector3.Cross(N.V(a), N.V(b))); }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
@@ -93,7 +90,6 @@ namespace Microsoft.Xna.Framework
         public static Matrix CreateScale(float s) { return N.M(Num.Matrix4x4.CreateScale(s)); }
         public static Matrix CreateScale(Vector3 s) { return N.M(Num.Matrix4x4.CreateScale(N.V(s))); }
         public static Matrix CreateTranslation(Vector3 t) { return N.M(Num.Matrix4x4.CreateTranslation(N.V(t))); }
-        public static Matrix CreateFromYawPitchRoll(float yaw, float pitch, float roll) { return N.M(Num.Matrix4x4.CreateFromYawPitchRoll(yaw, pitch, roll)); }
         public static Matrix CreateLookAt(Vector3 camera, Vector3 target, Vector3 up) { return N.M(Num.Matrix4x4.CreateLookAt(N.V(camera), N.V(target), N.V(up))); }
         public static Matrix CreatePerspectiveFieldOfView(float fov, float aspect, float near, float far) { return N.M(Num.Matrix4x4.CreatePerspectiveFieldOfView(fov, aspect, near, far)); }
         public static Matrix Invert(Matrix m) { Num.Matrix4x4 r; Num.Matrix4x4.Invert(N.M(m), out r); return N.M(r); }
