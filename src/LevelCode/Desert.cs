@@ -4,8 +4,7 @@ using Fields.Actors;
 namespace Fields.LevelCode
 {
     /// <summary>
-    /// The Desert level: a twister, worms rising under the player, and a boss whose plague must be
-    /// ducked.
+    /// The Desert level: worms rising under the player, and a boss whose plague must be ducked.
     /// </summary>
     public class Desert : LevelClass
     {

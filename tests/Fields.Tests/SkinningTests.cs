@@ -71,7 +71,7 @@ namespace Fields.Tests
             int standing = 0;
             Actor actor = PlayWithClone(a =>
             {
-                // Knocked sideways, as the twister first grabs an actor.
+                // Knocked sideways onto the ground.
                 a.ragDoll.Reset();
                 a.ragDoll.Relax = true;
                 for (int i = 0; i < 3; i++)
