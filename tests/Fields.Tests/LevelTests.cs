@@ -116,7 +116,9 @@ namespace Fields.Tests
             int message = screen.LastIndexOf("text: You must finish the level with 1 or more lives to pass!");
             Assert.True(message > 0);
             Assert.DoesNotContain("Lives Remaining", screen);
-            Assert.True(screen.LastIndexOf("sounds: music/Home") > message);
+            // A frame after the message's names the restarted song among the sounds started in it, which
+            // may come after a worker thread's cue.
+            Assert.Contains(screen.Substring(screen.IndexOf("frame ", message)).Split('\n'), line => line.StartsWith("sounds: ") && line.Substring(8).Split(", ").Contains("music/Home"));
             Assert.Equal("Home", game.Level);
             Assert.NotSame(first, game.levelClass);
             Assert.False(game.levelClass.Boss.shot);
