@@ -126,13 +126,15 @@ namespace Fields
         }
 
         // Collide and Explosion are also called from the particle worker threads, hence index
-        // loops that stay valid while the main thread adds actors.
+        // loops that stay valid while the main thread adds actors, such as the ninja boss's
+        // helpers. The list counts an added actor before it stores it, so its slot can read as
+        // null for a moment.
         public Actor Collide(Vector3 pos, Vector3 dir, Actor ignore, float force)
         {
             for (int i = 0; i < Actors.Count; i++)
             {
                 Actor actor = Actors[i];
-                if (actor != ignore && actor.Collision(pos, dir, force))
+                if (actor != null && actor != ignore && actor.Collision(pos, dir, force))
                     return actor;
             }
             return null;
@@ -141,7 +143,11 @@ namespace Fields
         public void Explosion(Vector3 pos, Vector3 dir, float force, Explosion source)
         {
             for (int i = 0; i < Actors.Count; i++)
-                Actors[i].Explosion(pos, dir, force, source);
+            {
+                Actor actor = Actors[i];
+                if (actor != null)
+                    actor.Explosion(pos, dir, force, source);
+            }
         }
 
         public void BroadcastEvent(string evt, string detail, string alignment, Vector3 origin, float radius)

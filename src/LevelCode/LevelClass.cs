@@ -53,8 +53,8 @@ namespace Fields.LevelCode
                 }
             }
 
-            DoScenes(gameTime);
-
+            // Before the scenes, which may load the next level, so this level's meter is not shown
+            // over it.
             if (game.Players[0].position.X > bossTrigger)
                 foundBoss = true;
             if (foundBoss)
@@ -63,6 +63,8 @@ namespace Fields.LevelCode
                 game.graphicsEngine.lifeMeters.Name = bossName;
                 game.graphicsEngine.lifeMeters.Life = Boss.Life;
             }
+
+            DoScenes(gameTime);
         }
 
         /// <summary>

@@ -28,11 +28,12 @@ namespace Fields.LevelCode
 
         public override void Update(GameTime gameTime)
         {
-            base.Update(gameTime);
             // Full light at the start, darkest from X 10000; under 0.1 in length the ninja boss
-            // retargets the players onto slowed enemies.
+            // retargets the players onto slowed enemies. Set before the scenes, which may load the
+            // next level with its own light.
             float x = game.Players[0].position.X;
             game.graphicsEngine.LightColor = light * MathHelper.Clamp((10500 - x) / 10000, 0.05f, 1);
+            base.Update(gameTime);
         }
     }
 }

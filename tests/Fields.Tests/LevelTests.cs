@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Fields.LevelCode;
 using Xunit;
@@ -294,6 +295,30 @@ namespace Fields.Tests
             Assert.Equal("Ninja Master", game.graphicsEngine.lifeMeters.Name);
             Assert.Equal(game.levelClass.Boss.Life, game.graphicsEngine.lifeMeters.Life);
             Assert.Equal("NinjaBoss", game.levelClass.Boss.GetType().Name);
+        }
+
+        [Fact]
+        public void TheNextLevelStartsWithItsOwnLightAndNoBossMeterLeftFromTheLast()
+        {
+            TestGame game = new TestGame();
+            bool meterInDesert = true;
+            Vector3 desertLight = Vector3.Zero;
+            game.AfterUpdate = g =>
+            {
+                if (g.Level == "Night" && g.Players[0].position.X < 11250 && !g.CutSceneManager.InCutScene)
+                    g.Players[0].position.X = 11250;
+                if (g.Level == "Desert" && desertLight == Vector3.Zero)
+                {
+                    meterInDesert = g.graphicsEngine.lifeMeters.Visible;
+                    desertLight = g.graphicsEngine.LightColor;
+                }
+            };
+            game.AfterUpdate += ShootBoss(g => { });
+            game.StartIn("Night");
+            game.Play("wait 2\npress A\n" + Repeat("wait 20\npress A\n", 40));
+
+            Assert.False(meterInDesert);
+            Assert.Equal(new Vector3(0.9f, 0.85f, 0.7f), desertLight);
         }
 
         [Fact]
