@@ -33,8 +33,12 @@ namespace Fields
 
         public void Update(GameTime gameTime)
         {
-            time += gameTime.ElapsedGameTime.TotalMilliseconds;
-            Timer = (int)time;
+            // The tally reads the time of play, which stands still from the boss's fall onwards.
+            if (!game.CutSceneManager.InCutScene)
+            {
+                time += gameTime.ElapsedGameTime.TotalMilliseconds;
+                Timer = (int)time;
+            }
             // Dying goes on past the last life, but the tally tests for exactly none left.
             if (LivesLeft < 0)
                 LivesLeft = 0;

@@ -159,13 +159,13 @@ namespace Fields.Tests
         public void MetaGamePlayCountsLevelTimeAndLivesUsedAndLeftNeverBelowZero()
         {
             TestGame game = new TestGame();
-            int start = -1, killed = -100, deaths = 0, timerError = 0;
+            int played = 0, killed = -100, deaths = 0, timerError = 0;
             game.AfterUpdate = g =>
             {
-                if (start < 0 && g.Level == "Tutorial")
-                    start = g.Frames;
-                if (start >= 0)
-                    timerError = Math.Max(timerError, Math.Abs(g.MetaGamePlay.Timer - (int)((g.Frames - start) * 1000.0 / 60)));
+                // Time counts in play, not in the tutorial's opening option or other cut scenes.
+                if (g.Level == "Tutorial" && !g.CutSceneManager.InCutScene)
+                    played++;
+                timerError = Math.Max(timerError, Math.Abs(g.MetaGamePlay.Timer - (int)(played * 1000.0 / 60)));
                 // Player one is shot every 20 frames from frame 120, and Start brings him back.
                 Actor p = g.Players.Count > 0 ? g.Players[0] : null;
                 if (p != null && !p.shot && deaths < 4 && g.Frames >= killed + 20 && g.Frames >= 120)

@@ -102,6 +102,17 @@ namespace Fields.Tests
             Assert.Contains("music/Desert", screen);
             Assert.Contains("Lives Remaining: 50,000 Points", screen);
             Assert.Contains("text: To Continue", screen);
+            // A tally starts where a Time Bonus line follows a frame without one, and its time stands still.
+            string[] times = Screens(screen).Select(s => s.Split('\n').FirstOrDefault(l => l.StartsWith("text: Time Bonus"))).ToArray();
+            int tallies = 0;
+            for (int i = 1; i < times.Length; i++)
+            {
+                if (times[i] != null && times[i - 1] == null)
+                    tallies++;
+                else if (times[i] != null)
+                    Assert.Equal(times[i - 1], times[i]);
+            }
+            Assert.Equal(4, tallies);
         }
 
         [Fact]
