@@ -835,16 +835,16 @@ namespace Fields
             else
             {
                 {
+                    // A minimum force of 40 makes sure a weak hit still visibly moves the
+                    // ragdoll.
+                    if (force > 0 && force < 40) //we need a bit sumpn for the movement
+                    {
+                        force = 40;
+                    }
                     if (ragDoll.Collision(pos, dir, force))
                     {
                         if (force > 0)
                         {
-                            // A minimum force of 40 makes sure a weak hit still visibly moves the
-                            // ragdoll.
-                            if (force < 40) //we need a bit sumpn for the movement
-                            {
-                                force = 40;
-                            }
                             Action("shot");
                             thudCue = game.audioEngine.Play3D("thud1",position);
                         }

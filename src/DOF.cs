@@ -89,16 +89,17 @@ namespace Fields
             // of the two passes matters.
             device.SetRenderTarget(0, target1);
             // Pass 1: draw the horizontal blur.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
 
-            // The effect pass is begun inside the SpriteBatch with SpriteBlendMode.None so the
-            // pixel shader replaces the sprite shader and no blending mixes in old target
-            // contents.
+            // The effect pass is begun inside an immediate SpriteBatch with SpriteBlendMode.None
+            // so each sprite is drawn at once through the pixel shader, and no blending mixes in
+            // old target contents.
             blurEffect.Begin();
             blurEffect.CurrentTechnique.Passes[0].Begin();
 
             // Set the blur effect parameters based on texture size.
             SetBlurEffectParameters(1.0f / (float)resolve.Width, 0);
+            blurEffect.CommitChanges();
 
             // Draw the source texture.
             spriteBatch.Draw(resolve, new Vector2(0, 0), Color.White);
@@ -111,13 +112,14 @@ namespace Fields
             // Pass 2: draw the vertical blur.
             device.SetRenderTarget(0, target2);
 
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
 
             blurEffect.Begin();
             blurEffect.CurrentTechnique.Passes[0].Begin();
 
             // Set the blur effect parameters based on texture size.
             SetBlurEffectParameters(0, 1.0f / (float)resolve.Height);
+            blurEffect.CommitChanges();
 
             // The vertical pass still uses the resolve height for its step, so target1 is assumed
             // to be the same size as the back buffer.
@@ -139,6 +141,7 @@ namespace Fields
             depthEffect.Parameters["BlurMap"].SetValue((Texture)target2.GetTexture());
             depthEffect.Parameters["Focus1"].SetValue(graphicsEngine.Focus1);
             depthEffect.Parameters["Focus2"].SetValue(graphicsEngine.Focus2);
+            depthEffect.CommitChanges();
 
             spriteBatch3.Draw(resolve);
 

@@ -174,6 +174,7 @@ namespace Fields
             device.RenderState.SourceBlend = Blend.SourceAlpha;
             device.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
             device.RenderState.AlphaBlendEnable = false;
+            device.RenderState.SeparateAlphaBlendEnabled = false;
         }
 
         

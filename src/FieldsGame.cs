@@ -51,7 +51,7 @@ namespace Fields
         public List<Actor> Players;
 
         int[] randomTable;
-        int randomUpto;
+        uint randomUpto;
         int randomCount = 10000;
 
         public LoadingScreen loadingScreen;
@@ -287,6 +287,7 @@ namespace Fields
                             Controllers.Add(new Controls(this, i));
                             AddPlayer2();
                             TwoPlayer = true;
+                            break;
                         }
                     }
 

@@ -66,19 +66,21 @@ namespace Fields
         {
             string newString = "";
             int i;
-            int j = 0;
+            // -1 while the line has no space left to break at.
+            int j = -1;
             for (i = 0; i < text.Length; i++)
             {
                 newString = newString + text[i];
                 if (text[i] == ' ') j = newString.Length - 1;
-                if (font.MeasureString(newString).X > maxWidth)
+                if (font.MeasureString(newString).X > maxWidth && j >= 0)
                 {
                     newString = newString.Remove(j, 1);
                     newString = newString.Insert(j, "\r\n");
+                    j = -1;
                 }
                 // The replacement made the string one character longer, so the space index is
-                // recorded again afterwards.
-                if (text[i] == ' ') j = newString.Length - 1;
+                // recorded again afterwards, unless that space was the one replaced.
+                if (text[i] == ' ' && newString.EndsWith(" ")) j = newString.Length - 1;
             }
             return newString;
         }

@@ -52,9 +52,8 @@ namespace Fields
 
         public void ClearMessages()
         {
-            // Clears only the draw list; scrollBox keeps its entries, so the next stacked message
-            // may still be spaced against a cleared one.
             messages.Clear();
+            scrollBox.Clear();
         }
 
         public void AddMessage(Vector2 position, Texture2D icon, string text, 

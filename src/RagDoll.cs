@@ -280,9 +280,8 @@ namespace Fields
                 Vector3 between = p.WantedPosition - root.WantedPosition;
                 if (between != Vector3.Zero) between.Normalize();
 
-                // Children are re-pinned Length away from the root's current Position. The root's
-                // solved move only reaches its Position in the loop below.
-                p.WantedPosition = root.Position + between * p.Length;
+                // Children are re-pinned Length away from where the root is moving to.
+                p.WantedPosition = root.WantedPosition + between * p.Length;
 
                 if (float.IsNaN(p.WantedPosition.X))
                 {

@@ -70,11 +70,9 @@ namespace Fields
                 float c1, c2, c3, c4;
 
                 int x1 = (int)(pos.X / 6);
-                // x2 and z2 round rather than add one, so they only move to the next cell past the
-                // half-way point.
-                int x2 = (int)((pos.X / 6) + 0.5f);
+                int x2 = x1 + 1;
                 int z1 = (int)(pos.Z / 6);
-                int z2 = (int)((pos.Z / 6) + 0.5f);
+                int z2 = z1 + 1;
 
 
                 c1 = map[x1, z1];

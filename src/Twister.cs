@@ -131,7 +131,7 @@ namespace Fields
                 }
             }
 
-            if (dead == maxParticles)
+            if (dead == currentParticles)
             {
                 this.Dead = true;
             }

@@ -109,6 +109,7 @@ namespace Fields.AI
                 {
                     roundCount = game.actorEngine.Actors[actor.TargetedActor].RoundsLeft;
                     mode = "lift_sword";
+                    liftCounter = 15000;
                     game.actorEngine.BroadcastEvent("call", actor.TargetedActor.ToString(), actor.Automation.Alignment, actor.position, 500.0f);
                     return;
                 }
@@ -116,7 +117,10 @@ namespace Fields.AI
             else if (mode == "lift_sword")
             {
                 if (target.shot)
+                {
                     mode = "wait";
+                    return;
+                }
 
                 if(actor.CurrentAction != "liftsword" && actor.CurrentAction != "roll")
                     actor.Action("liftsword");
@@ -152,7 +156,10 @@ namespace Fields.AI
             {
                 Turn(targetRotation);
                 if (target.shot)
+                {
                     mode = "wait";
+                    return;
+                }
                 if (tangent.Length() < 50)
                     actor.Action("stop");
                 else

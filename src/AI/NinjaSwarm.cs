@@ -194,6 +194,7 @@ namespace Fields.AI
                 {
                     swarmCounter = 0;
                     mode = "return";
+                    return;
                 }
                 if (tangent.Length() < 100)
                 {
@@ -212,6 +213,7 @@ namespace Fields.AI
                 {
                     swarmCounter = 0;
                     mode = "return";
+                    return;
                 }
                 if (tangent.Length() < 50)
                     actor.Action("stop");

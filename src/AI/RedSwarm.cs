@@ -98,8 +98,8 @@ namespace Fields.AI
         }
 
         /// <summary>
-        /// Counts down only while the sword is raised or during a roll, and is never reset in the
-        /// code shown, so after the first time move_in follows almost at once.
+        /// Counts down only while the sword is raised or during a roll, from 1200 each time the
+        /// swarm turns to speed_field.
         /// </summary>
         float liftTimer = 1200f;
 
@@ -158,6 +158,7 @@ namespace Fields.AI
                         actor.Action("jump");
 
                     mode = "speed_field";
+                    liftTimer = 1200f;
                     return;
                 }
                 return;
@@ -184,12 +185,13 @@ namespace Fields.AI
             {
                 Turn(targetRotation);
 
-                // The target being shot starts the retreat, but the rest of this frame still runs.
+                // The target being shot starts the retreat.
                 if (target.shot)
                 {
                     swarmCounter = 0;
 
                     mode = "return";
+                    return;
                 }
 
                 if (actor.CurrentAction != "liftsword" &&
@@ -216,6 +218,7 @@ namespace Fields.AI
                     swarmCounter = 0;
 
                     mode = "return";
+                    return;
                 }
 
                 // Stands still inside 50 units and drifts forward between 50 and 100 while

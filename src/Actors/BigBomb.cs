@@ -51,7 +51,7 @@ namespace Fields.Actors
                 {
                     Explode();                    
                 }
-                if (game.Fields.HitShield(ref position))
+                else if (game.Fields.HitShield(ref position))
                 {
                     Explode();
                 }

@@ -16,6 +16,7 @@ namespace Fields.Actors
             Automation.Alignment = "friendly";
             TracerColor = new Vector3(1, 0, 0);
             MaxRounds = 12;
+            RoundsLeft = MaxRounds;
             Accuracy = 5;
             // Members are up to 40% larger, and shoulder position and arm length are scaled to
             // match.

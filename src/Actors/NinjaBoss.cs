@@ -34,7 +34,7 @@ namespace Fields.Actors
                 case "shot":
                     {
                         // Hits during the sword lift only reset the ragdoll and cost no life.
-                        if (CurrentAction == "lift_sword")
+                        if (CurrentAction == "liftsword")
                         {
                             ragDoll.Reset();
                             return;

@@ -190,9 +190,8 @@ namespace Fields.LevelCode
                 temporal2 = true;
             }
 
-            // Integer counters give integer division, so accuracy is a whole-number ratio (0 or 1)
-            // and the test below 40 is true whenever shots exceed 40.
-            float accuracy = game.MetaGamePlay.Hits / (game.MetaGamePlay.ShotsFired + 1);
+            // Accuracy is the percentage of shots that hit.
+            float accuracy = game.MetaGamePlay.Hits * 100f / (game.MetaGamePlay.ShotsFired + 1);
             if (game.MetaGamePlay.ShotsFired > 40 && accuracy < 40 && !target2)
             {
                 game.graphicsEngine.Messages.AddMessage(game.graphicsEngine.Messages.LeftTrigger, 

@@ -85,6 +85,7 @@ namespace Fields.Menus
             mountainPos = 0;
             // Assigned but never read in this class.
             wantedOffset = 0;
+            offset = 1000f;
             discTurn = 0f;
             turnDir = 1;
         }

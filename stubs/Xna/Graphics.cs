@@ -32,8 +32,8 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum BufferUsage { None }
     public enum SurfaceFormat { Color = 1 }
     public enum SpriteBlendMode { None, AlphaBlend }
-    public enum SpriteSortMode { Deferred }
-    public enum SaveStateMode { SaveState }
+    public enum SpriteSortMode { Deferred, Immediate }
+    public enum SaveStateMode { None, SaveState }
     public enum SpriteEffects { None }
 
     public class RenderState
