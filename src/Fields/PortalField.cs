@@ -134,6 +134,7 @@ namespace Fields.Fields
             device.RenderState.SourceBlend = Blend.SourceAlpha;
             device.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
             device.RenderState.AlphaBlendEnable = false;
+            device.RenderState.SeparateAlphaBlendEnabled = false;
         }
     }
 }

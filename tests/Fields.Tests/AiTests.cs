@@ -92,7 +92,7 @@ namespace Fields.Tests
         }
 
         [Fact]
-        public void CrewFollowThePlayerToAPostInsideTheEdgesAndShootEnemies()
+        public void CrewFollowThePlayerToAPostInsideTheEdgesAndShootEnemiesFromAFullMagazine()
         {
             Comrade crew = null;
             int rounds = 0;
@@ -112,6 +112,7 @@ namespace Fields.Tests
                 if (f == 90)
                     g.Players[0].position.Z = 590;
                 fired |= crew.TargetedActor == 3 && crew.RoundsLeft < rounds;
+                Assert.InRange(crew.RoundsLeft, 0, crew.MaxRounds);
             });
             Assert.True(fired);
             Assert.True(Vector3.Distance(crew.position, game.Players[0].position) < 160);
@@ -154,21 +155,32 @@ namespace Fields.Tests
         }
 
         [Fact]
-        public void NinjasFleeTowardTheStartWhenTheirBossDies()
+        public void NinjaBossTakesNoHitWhileLiftingHisSwordAndHisNinjasFleeWhenHeDies()
         {
             Actor ninja = null;
-            float startX = 0;
-            Play("Night", "wait 120\n", (g, f) =>
+            float startX = 0, lifeBefore = 0, lifeAfter = 0;
+            Play("Night", "wait 140\n", (g, f) =>
             {
+                Actor boss = A(g, 7);
                 if (f == 1)
                 {
+                    // Far off screen the boss is not invulnerable, but his sword is up.
+                    boss.Action("liftsword");
+                    lifeBefore = boss.Life;
+                    Vector3 body = boss.ragDoll.Parts[0].Position;
+                    g.particleEngine.AddTracer(body - new Vector3(40, 0, 0), body, Vector3.One, g.Players[0]);
+                }
+                if (f == 20)
+                {
+                    lifeAfter = boss.Life;
                     ninja = A(g, 2);
                     startX = ninja.position.X;
-                    Actor boss = A(g, 7);
+                    boss.Action("stop");
                     boss.Life = 1;
                     boss.Action("shot");
                 }
             });
+            Assert.Equal(lifeBefore, lifeAfter);
             Assert.Equal("run", ninja.CurrentAction);
             Assert.Equal(-MathHelper.PiOver2, ninja.rotationY, 3);
             Assert.True(ninja.position.X < startX - 100);

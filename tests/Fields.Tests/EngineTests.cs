@@ -97,6 +97,12 @@ namespace Fields.Tests
                     Assert.Same(actors[0], g.Controllers[0].Player);
                     Assert.Same(actors[data.Length - 1], g.levelClass.Boss);
                 }
+                // Actors stand on the fine height, which blends into the next cell all across a cell.
+                byte[,] map = g.terrain.map;
+                map[1001, 60] = (byte)(map[1000, 60] + 40);
+                Assert.Equal(MathHelper.Lerp(map[1000, 60], map[1001, 60], 0.25f) * 1.3f - 338,
+                    g.terrain.GetFineHeight(new Vector3(1000.25f * 6, 0, 360)), 3);
+                map[1001, 60] = map[1000, 60];
                 patrol = g.actorEngine.Actors.First(a => a.Automation.currentBehaviour is AI.Patrol);
                 patrolX = patrol.position.X;
             };

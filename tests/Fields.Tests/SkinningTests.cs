@@ -78,6 +78,12 @@ namespace Fields.Tests
                     a.ragDoll.Parts[i].AddForce(Vector3.Right, 100);
             }, (g, a) =>
             {
+                // While the doll falls, each limb stays its own length from the root.
+                for (int i = 1; i < 3 && a.ragDoll.Relax; i++)
+                {
+                    Part limb = a.ragDoll.Parts[i];
+                    Assert.InRange(Vector3.Distance(limb.Position, a.ragDoll.Parts[0].Position), limb.Length - 0.01f, limb.Length + 0.01f);
+                }
                 if (a.CurrentAction == "stand")
                 {
                     Assert.Equal("Stand", a.animationPlayer.CurrentClip.Name);
