@@ -44,7 +44,7 @@ namespace Fields
         public float runSpeed;
         protected float rollSpeed;
 
-        public bool airbourne;
+        public bool airborne;
         public Vector3 velocity;
 
         public bool shot;
@@ -301,10 +301,10 @@ namespace Fields
             switch (action)
             {
                 case "jump":
-                    if (!airbourne)
+                    if (!airborne)
                     {
                         velocity.Y = JumpVelocity;
-                        airbourne = true;
+                        airborne = true;
                         Animate("Jump");
                         CurrentAction = action;
                     }
@@ -312,7 +312,7 @@ namespace Fields
 
 
                 case "duck":
-                    if (!airbourne)
+                    if (!airborne)
                     {
                         Animate("Duck");
                         CurrentAction = action;
@@ -320,7 +320,7 @@ namespace Fields
                     break;
 
                 case "roll":
-                    if (!airbourne)
+                    if (!airborne)
                     {
                         rollPhase = 0.0f;
                         // The roll moves at rollSpeed along RollDirection until RollRotate ends it
@@ -330,7 +330,7 @@ namespace Fields
                     }
                     break;
                 case "sit":
-                    if (!airbourne)
+                    if (!airborne)
                     {
                         // Sitting plays the "Stand" clip. Update restarts that clip each frame,
                         // which holds its opening pose until "stand" lets it run.
@@ -351,7 +351,7 @@ namespace Fields
                 case "run":
                     {
                         speed = runSpeed;
-                        if (!airbourne)
+                        if (!airborne)
                         {
                             Animate("Run");
                             CurrentAction = action;
@@ -361,7 +361,7 @@ namespace Fields
                 case "walk":
                     {
                         speed = runSpeed * 0.4f;
-                        if (!airbourne)
+                        if (!airborne)
                         {
                             Animate("Walk");
                             CurrentAction = action;
@@ -371,7 +371,7 @@ namespace Fields
                 case "stop":
                     {
                         speed = 0;
-                        if (!airbourne)
+                        if (!airborne)
                         {
                             Animate("Idle");
                             CurrentAction = action;
@@ -399,14 +399,14 @@ namespace Fields
                             }
                             shootCue = game.audioEngine.Play3D(shootSound, position);
 
-                            Vector3 tempTarget = Target - position;
+                            Vector3 toTarget = Target - position;
                             // The spread grows with distance and shrinks with Accuracy. At 400
-                            // units with Accuracy 4, L = 100, so each axis is offset by
+                            // units with Accuracy 4, spread = 100, so each axis is offset by
                             // Random(100) - 50, about ±50.
-                            float L = tempTarget.Length() / Accuracy;
-                            Target.X += game.Random((int)L) - (L / 2);
-                            Target.Y += game.Random((int)L) - (L / 2);
-                            Target.Z += game.Random((int)L) - (L / 2);
+                            float spread = toTarget.Length() / Accuracy;
+                            Target.X += game.Random((int)spread) - (spread / 2);
+                            Target.Y += game.Random((int)spread) - (spread / 2);
+                            Target.Z += game.Random((int)spread) - (spread / 2);
 
                             game.particleEngine.AddTracer(position + GunPos, Target, TracerColor, this);
 
@@ -578,13 +578,13 @@ namespace Fields
                         }
 
 
-                        if (!airbourne && speed > 0)
+                        if (!airborne && speed > 0)
                         {
                             // Walking off a ledge more than 5 above the ground turns into a fall
                             // without a jump impulse.
                             if (position.Y - game.terrain.GetFineHeight(position) > 5)
                             {
-                                airbourne = true;
+                                airborne = true;
                                 CurrentAction = "jump";
                                 Animate("Idle");
                             }
@@ -714,7 +714,7 @@ namespace Fields
         {
 
             float terrainHeight = game.terrain.GetFineHeight(position);
-            if (airbourne)
+            if (airborne)
             {
                 // Gravity is 800 units/s² and dt is in ms: 800 / (1000 / dt) = 800 * dt / 1000.
                 velocity.Y -= 800 / (1000 / dt);
@@ -722,7 +722,7 @@ namespace Fields
                 if (position.Y <= terrainHeight)
                 {
                     position.Y = terrainHeight;
-                    airbourne = false;
+                    airborne = false;
                     velocity.Y = 0;
 
                     if (speed == 0)
@@ -890,10 +890,10 @@ namespace Fields
         void RollRotate(float dt)
         {
             float phase = rollPhase * (MathHelper.Pi * 2);
-            float dirToRQ = RollDirection - rotationY;
+            float relativeRoll = RollDirection - rotationY;
 
-            float dx = -(float)Math.Sin(dirToRQ);
-            float dz = -(float)Math.Cos(dirToRQ);
+            float dx = -(float)Math.Sin(relativeRoll);
+            float dz = -(float)Math.Cos(relativeRoll);
 
             if (Math.Abs(dx) > Math.Abs(dz))
             {
@@ -918,11 +918,11 @@ namespace Fields
             if (rollPhase > 1)
             {
                 CurrentAction = "duck";
-                while (dirToRQ < 0)
+                while (relativeRoll < 0)
                 {
-                    dirToRQ += (MathHelper.Pi * 2);
+                    relativeRoll += (MathHelper.Pi * 2);
                 }
-                if (dirToRQ > 2 && dirToRQ < 4)
+                if (relativeRoll > 2 && relativeRoll < 4)
                 {
                     rotationY += MathHelper.Pi;
                 }
@@ -1022,8 +1022,8 @@ namespace Fields
                         TimeSpan time = animationPlayer.CurrentTime;
                         // When not aiming, non-friendly runners swing the right arm in a sine of
                         // period about 1 s (160 ms × 2π) with amplitude 0.4 rad.
-                        float Lswing = (float)Math.Sin((time.TotalMilliseconds / 160) - 2.5) * 0.4f;
-                        manipulator = Matrix.CreateRotationX(0) * Matrix.CreateRotationZ(Lswing + 0.1f);
+                        float armSwing = (float)Math.Sin((time.TotalMilliseconds / 160) - 2.5) * 0.4f;
+                        manipulator = Matrix.CreateRotationX(0) * Matrix.CreateRotationZ(armSwing + 0.1f);
                         animationPlayer.BoneManipulators.Add(new AnimationPlayer.BoneManipulator("man:Rarm1", manipulator));
                     }
                     return;

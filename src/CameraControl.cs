@@ -31,9 +31,8 @@ namespace Fields
         {
             if (!game.TwoPlayer)
             {
-                float cameraOffsetX = 0.0f;
                 // Camera leads up to 150 units ahead in the direction the player faces.
-                cameraOffsetX = (float)Math.Sin(game.Players[0].rotationY) * 150.0f;
+                float cameraOffsetX = (float)Math.Sin(game.Players[0].rotationY) * 150.0f;
                 newCamX = game.Players[0].position.X + cameraOffsetX;
                 newCamY = game.Players[0].position.Y / 2 + 100.0f;
             }
@@ -63,7 +62,6 @@ namespace Fields
 
         private void DieUpdate()
         {
-            float cameraOffsetX = (float)Math.Sin(game.Players[0].rotationY);
             newCamX = game.Players[0].position.X;
             newCamY = game.Players[0].position.Y - game.Players[0].position.Z / 2;
             if (game.Players[0].position.Z < 500.0f)
@@ -76,7 +74,6 @@ namespace Fields
         private void ZoomPlayerUpdate()
         {
             newCamZ = 700.0f;
-            float offSet = (float)Math.Sin(game.Players[0].rotationY);
             newCamX = game.Players[0].position.X;
             newCamY = game.Players[0].position.Y + 250 - game.Players[0].position.Z * 0.11f -  (900 - newCamZ) * 0.4f;
         }

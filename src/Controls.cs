@@ -69,9 +69,9 @@ namespace Fields
         /// <summary>
         /// True only on the frame a button goes from released to pressed.
         /// </summary>
-        bool NewPress(ButtonState bs1, ButtonState bs2)
+        bool NewPress(ButtonState current, ButtonState previous)
         {
-            return bs1 != bs2 && bs1 == ButtonState.Pressed;
+            return current != previous && current == ButtonState.Pressed;
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Fields
                 {
                     playerShot = false;
                     Player.shot = false;
-                    Player.airbourne = false;
+                    Player.airborne = false;
                     Player.CurrentAction = "";
                     Player.Action("stop");
                     Player.TargetedActor = -1;
@@ -180,7 +180,7 @@ namespace Fields
             // Jumping re-arms only once A is released while grounded, so holding A never repeats a
             // jump.
             if (gamePadState.Buttons.A != ButtonState.Pressed &&
-                !Player.airbourne)
+                !Player.airborne)
             {
                 jumpReset = true;
             }
@@ -231,9 +231,9 @@ namespace Fields
                     lastState.Triggers.Right <= 0.5f)
                 {
                     // ShotsFired counts only shots that used up a round.
-                    int CurrRounds = Player.RoundsLeft;
+                    int roundsBefore = Player.RoundsLeft;
                     Player.Action("shoot");
-                    if (CurrRounds != Player.RoundsLeft)
+                    if (roundsBefore != Player.RoundsLeft)
                     {
                         game.MetaGamePlay.ShotsFired++;
                     }

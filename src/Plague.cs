@@ -66,7 +66,7 @@ namespace Fields
                     Math.Abs(player.position.X - position.X) < halfWidth &&
                     Math.Abs(player.position.Z - position.Z) < halfDepth)
                 {
-                    player.PlageBite();
+                    player.PlagueBite();
                 }
             }
 

@@ -158,7 +158,7 @@ namespace Fields
                                      new Vector2(this.position.X, this.position.Z)) 
                     < 200)
                 {
-                    a.airbourne = true;
+                    a.airborne = true;
                     // factor scales both the lift and the pull, so actors in slowed time move
                     // less.
                     float factor = game.Fields.GetElapsedTime(ref a.position);

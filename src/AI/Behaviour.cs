@@ -18,13 +18,13 @@ namespace Fields.AI
         protected FieldsGame game;
         protected Automation parent;
         protected Actor target;
-        protected Vector3 tangent;
+        protected Vector3 toTarget;
         protected float targetRotation;
         protected float targetTimer = -1;
         protected float shootingWait;
         float frameTime;
 
-        protected float d
+        protected float ShootWait
         {
             get { return shootingWait; }
         }
@@ -63,8 +63,8 @@ namespace Fields.AI
                 target = game.actorEngine.Actors[actor.TargetedActor];
             if (target != null)
             {
-                tangent = target.position - actor.position;
-                targetRotation = Helper.Dir2Rot(tangent);
+                toTarget = target.position - actor.position;
+                targetRotation = Helper.Dir2Rot(toTarget);
             }
 
             // 0 means "fire now" for exactly one update; the next update makes the timer idle (-1)

@@ -10,8 +10,8 @@ namespace Fields.AI
     public class DuckPlague : Behaviour
     {
         float timer;
-        bool ducking;
-        bool standing;
+        bool duckPending;
+        bool ducked;
 
         public DuckPlague(Automation automation, Actor actor, FieldsGame game)
             : base(automation, actor, game)
@@ -33,7 +33,7 @@ namespace Fields.AI
                 // Delay grows 5.7 ms per unit of distance: an actor 200 units behind the plague
                 // ducks about 640 to 1140 ms later; a negative result ducks next update.
                 timer = game.Random(500f) + (plaguePos - actor.position.X) * 5.7f - 500;
-                ducking = true;
+                duckPending = true;
             }
         }
 
@@ -52,30 +52,30 @@ namespace Fields.AI
             {
                 Turn(targetRotation);
                 //shoot at player if not ducked
-                if (LOS(actor.Target) && !standing)
+                if (LOS(actor.Target) && !ducked)
                     actor.Action("shoot");
             }
             
             //Duck at the end of the level
-            if (ducking)
+            if (duckPending)
             {
                 timer -= dt;
                 if (timer < 0)
                 {
                     this.actor.Action("duck");
-                    ducking = false;
-                    standing = true;
+                    duckPending = false;
+                    ducked = true;
                     // Stays ducked for 4500 to 5000 ms before standing up again.
                     timer = game.Random(500) + 4500;
                 }
             }
-            if (standing)
+            if (ducked)
             {
                 timer -= dt;
                 if (timer < 0)
                 {
                     actor.Action("stop");
-                    standing = false;
+                    ducked = false;
                 }
             }
         }

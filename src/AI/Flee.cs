@@ -19,7 +19,7 @@ namespace Fields.AI
         {
             base.Initialize();
             // -π/2 faces negative X, the same direction that ends the behaviour.
-            actor.rotationY = (float)-Math.PI / 2;
+            actor.rotationY = -Helper.halfPi;
             actor.Action("run");
         }
 

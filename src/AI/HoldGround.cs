@@ -29,7 +29,7 @@ namespace Fields.AI
             if (LOS(actor.Target))
             {
                 StartShootTimer(100);
-                if (d == 0)
+                if (ShootWait == 0)
                     actor.Action("shoot");
             }
         }

@@ -9,7 +9,7 @@ namespace Fields.AI
 {
     /// <summary>
     /// Runs toward a portal it opened near itself whose exit lands 250 units ahead of the target
-    /// along the tangent.
+    /// along the line from itself to the target.
     /// </summary>
     public class JungleBoss : Behaviour
     {
@@ -59,8 +59,8 @@ namespace Fields.AI
                     if (portalPos.Z < 300) portalPos.Z = 300;
                     if (portalPos.Z > 500) portalPos.Z = 500;
                     if (portalPos.X > 11900) portalPos.X = 11900;
-                    Vector3 normTangent = Vector3.Normalize(tangent);
-                    Vector3 targetPos = target.position + normTangent * 250;
+                    Vector3 targetDirection = Vector3.Normalize(toTarget);
+                    Vector3 targetPos = target.position + targetDirection * 250;
                     targetPos.Y = game.terrain.GetHeight(ref targetPos);
                     targetPos.Y += 60;
                     if (targetPos.Z < 300) targetPos.Z = 300;
@@ -93,9 +93,9 @@ namespace Fields.AI
                 // Within 90 units of the portal it stops and faces the target instead.
                 if (deltaPos.Length() > 90)
                 {
-                    float d = (float)Math.Atan2(deltaPos.X, deltaPos.Z);
-                    Turn(d);
-                    actor.Action("run"); ;
+                    float portalHeading = (float)Math.Atan2(deltaPos.X, deltaPos.Z);
+                    Turn(portalHeading);
+                    actor.Action("run");
                 }
                 else
                 {
@@ -107,7 +107,7 @@ namespace Fields.AI
             {
                 Turn(targetRotation);
                 // With no portal it holds position within 400 units of the target.
-                if (tangent.Length() < 400)
+                if (toTarget.Length() < 400)
                     actor.Action("stop");
                 else
                     actor.Action("run");

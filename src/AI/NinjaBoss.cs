@@ -68,8 +68,8 @@ namespace Fields.AI
                     // Turns roughly half a turn away from the cliff edge, wrapped into [0, 2π),
                     // and holds that heading for 1000 ms.
                     edgeAngle = actor.rotationY + 3.1f;
-                    if (edgeAngle > 6.2831855f)
-                        edgeAngle -= 6.2831855f;
+                    if (edgeAngle > MathHelper.TwoPi)
+                        edgeAngle -= MathHelper.TwoPi;
                 }
                 actor.Action("run");
             }
@@ -142,7 +142,7 @@ namespace Fields.AI
             else if (mode == "move_in")
             {
                 Turn(targetRotation);
-                if (tangent.Length() < 100)
+                if (toTarget.Length() < 100)
                 {
 
                     mode = "fight";
@@ -160,12 +160,12 @@ namespace Fields.AI
                     mode = "wait";
                     return;
                 }
-                if (tangent.Length() < 50)
+                if (toTarget.Length() < 50)
                     actor.Action("stop");
                 else
                     actor.Action("run");
 
-                if (tangent.Length() > 100)
+                if (toTarget.Length() > 100)
                 {
                     mode = "move_in";
                     return;

@@ -66,11 +66,9 @@ namespace Fields.AI
                 {
                     // The call detail is the target's index in the actor list as sent by
                     // BroadcastEvent; this throws if it is not an integer.
-                    int target = int.Parse(detail);
-                    actor.TargetedActor = target;
+                    actor.TargetedActor = int.Parse(detail);
                     targetTimer = -1;
                     Actor targetActor = game.actorEngine.Actors[actor.TargetedActor];
-                    Vector3 direction = targetActor.position - actor.position;
                     roundCount = targetActor.RoundsLeft;
                     swarmCounter = 0;
                     mode = "swarm";
@@ -128,7 +126,7 @@ namespace Fields.AI
         {
             base.Update(dt); 
             
-            if (actor.airbourne)
+            if (actor.airborne)
             {
                 // A height of -1000 marks no terrain under the actor, which means it is over a
                 // gap.
@@ -196,7 +194,7 @@ namespace Fields.AI
                     mode = "return";
                     return;
                 }
-                if (tangent.Length() < 100)
+                if (toTarget.Length() < 100)
                 {
                     
                     mode = "fight";
@@ -215,12 +213,12 @@ namespace Fields.AI
                     mode = "return";
                     return;
                 }
-                if (tangent.Length() < 50)
+                if (toTarget.Length() < 50)
                     actor.Action("stop");
                 else
                     actor.Action("run");
 
-                if (tangent.Length() > 100)
+                if (toTarget.Length() > 100)
                 {
                     mode = "move_in";
                     return;

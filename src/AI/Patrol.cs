@@ -35,7 +35,7 @@ namespace Fields.AI
             reachedTarget = false;
             mode = "patrol";
 
-            actor.rotationY = -(float)Math.PI / 2.0f;
+            actor.rotationY = -Helper.halfPi;
             actor.Action("walk");
         }
 
@@ -63,8 +63,7 @@ namespace Fields.AI
 
                 if (eventName == "call")
                 {
-                    int targetKey = int.Parse(detail);
-                    actor.TargetedActor = targetKey;
+                    actor.TargetedActor = int.Parse(detail);
                     targetTimer = -1.0f;
 
                     Actor target = game.actorEngine.Actors[actor.TargetedActor];
@@ -123,7 +122,7 @@ namespace Fields.AI
                 }
                
                 targetTimer = -1;
-                wantedDist = tangent.Length() / 2.0f + 50;
+                wantedDist = toTarget.Length() / 2.0f + 50;
                 targetRounds = target.RoundsLeft;
 
                 // Plays one of five sounds, "halt0" to "halt4".
@@ -145,7 +144,7 @@ namespace Fields.AI
 
                 // Once it has stopped inside wantedDist, drifting back out switches to hold_ground
                 // instead of chasing again.
-                if (tangent.Length() < wantedDist)
+                if (toTarget.Length() < wantedDist)
                 {
                     actor.Action("stop");
                     reachedTarget = true;
@@ -182,7 +181,7 @@ namespace Fields.AI
                 if (LOS(actor.Target))
                 {
                     StartShootTimer(100);
-                    if(d == 0)
+                    if(ShootWait == 0)
                     actor.Action("shoot");
                 }
 

@@ -42,7 +42,7 @@ namespace Fields.AI
             // Initial rotation faces -π/2 about Y.
             mode = "run";
 
-            actor.rotationY = -(float)Math.PI / 2.0f;
+            actor.rotationY = -Helper.halfPi;
             actor.Action("run");
         }
 
@@ -61,12 +61,10 @@ namespace Fields.AI
                 {
                     // detail carries the target key as decimal text, as sent by BroadcastEvent; a
                     // non-numeric string throws.
-                    int targetKey = int.Parse(detail);
-                    actor.TargetedActor = targetKey;
+                    actor.TargetedActor = int.Parse(detail);
                     targetTimer = -1.0f;
 
                     Actor target = game.actorEngine.Actors[actor.TargetedActor];
-                    Vector3 diff = target.position - actor.position;
 
                     roundCount = target.RoundsLeft;
 
@@ -171,7 +169,7 @@ namespace Fields.AI
 
                 // Closes to within 100 units, then fights; fight mode returns to move_in beyond
                 // 100, so the two modes share that threshold.
-                if (tangent.Length() < 100)
+                if (toTarget.Length() < 100)
                 {
 
                     mode = "fight";
@@ -223,12 +221,12 @@ namespace Fields.AI
 
                 // Stands still inside 50 units and drifts forward between 50 and 100 while
                 // attacking.
-                if (tangent.Length() < 50)
+                if (toTarget.Length() < 50)
                     actor.Action("stop");
                 else
                     actor.Action("run");
 
-                if (tangent.Length() > 100)
+                if (toTarget.Length() > 100)
                 {
 
                     mode = "move_in";

@@ -77,7 +77,7 @@ namespace Fields.AI
             if (legit && parent.InFront(target.position) && LOS(actor.Target))
             {
                 StartShootTimer(300);
-                if (d == 0)
+                if (ShootWait == 0)
                     actor.Action("shoot");
             }
         }

@@ -37,12 +37,12 @@ namespace Fields.AI
             actor.IdleTime = 0;
             Turn(targetRotation);
             // Stands inside 50 units, so it does not run through its target, and closes in beyond.
-            if (tangent.Length() < 50)
+            if (toTarget.Length() < 50)
                 actor.Action("stop");
             else
                 actor.Action("run");
 
-            if (tangent.Length() < 100)
+            if (toTarget.Length() < 100)
                 actor.Action("shoot");
         }
     }

@@ -61,8 +61,7 @@ namespace Fields.AI
                 {
                     // detail carries the target's actor index as text, as broadcast by
                     // FoundTarget. Int32.Parse throws on anything else.
-                    int index = Int32.Parse(detail);
-                    actor.TargetedActor = index;
+                    actor.TargetedActor = Int32.Parse(detail);
                     targetTimer = -1;
                     mode = "duck_attack";
                 }
@@ -146,7 +145,7 @@ namespace Fields.AI
                 if (LOS(actor.Target))
                 {
                     StartShootTimer(200);
-                    if (d == 0) actor.Action("shoot");
+                    if (ShootWait == 0) actor.Action("shoot");
                 }
             }
             else if (mode == "run_attack")

@@ -15,7 +15,7 @@ namespace Fields.Actors
             boundingSphere = new Microsoft.Xna.Framework.BoundingSphere(new Vector3(0, 9, 0), 10);
             Automation.Alignment = "nuetral";
             scale = 0.35f;
-            airbourne = true;
+            airborne = true;
             velocity.Y = -100;
             Targetable = false;
         }
@@ -47,7 +47,7 @@ namespace Fields.Actors
             if (!shot)
             {
                 base.Update(dt);
-                if (!airbourne)
+                if (!airborne)
                 {
                     Explode();                    
                 }

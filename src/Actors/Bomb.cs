@@ -21,7 +21,7 @@ namespace Fields.Actors
 
             scale = 1.4f;
 
-            airbourne = true;
+            airborne = true;
 
             // Starts already falling at 100 units per unit of time downward.
             velocity.Y = -100;
@@ -60,7 +60,7 @@ namespace Fields.Actors
             {
                 base.Update(dt);
 
-                if (!airbourne)
+                if (!airborne)
                     Explode();
 
                 // Hitting a shield removes the bomb without exploding.

@@ -90,16 +90,16 @@ namespace Fields.Actors
             {
                 game.audioEngine.Play3D(shootSound, position);
                 game.audioEngine.Play3D("shot2", position);
-                Vector3 distribution = Target - position;
+                Vector3 toTarget = Target - position;
 
-                Random Rand = new Random();
+                Random random = new Random();
                 // Spread grows with distance and shrinks with accuracy; at 500 units and accuracy
                 // 100, each axis shifts within about ±2.5.
-                float a = distribution.Length() / Accuracy;
+                float spread = toTarget.Length() / Accuracy;
 
-                Target.X += (float)Rand.Next((int)a) - a / 2;
-                Target.Y += (float)Rand.Next((int)a) - a / 2;
-                Target.Z += (float)Rand.Next((int)a) - a / 2;
+                Target.X += random.Next((int)spread) - spread / 2;
+                Target.Y += random.Next((int)spread) - spread / 2;
+                Target.Z += random.Next((int)spread) - spread / 2;
 
                 RoundsLeft -= 1;
                 game.particleEngine.AddPhaser(position + GunPos, Target, new Vector3(0, 0.6f, 0));
@@ -120,7 +120,7 @@ namespace Fields.Actors
                         waitingForOpen = true;
 
                         if (Accuracy < maxAccuracy)
-                            Accuracy += (float)firingRate / 333;
+                            Accuracy += firingRate / 333;
                     }
                     break;
 

@@ -20,7 +20,7 @@ namespace Fields.Actors
             Accuracy = 5;
             // Members are up to 40% larger, and shoulder position and arm length are scaled to
             // match.
-            scale = (float)game.Random(40) / 100f + 1f;
+            scale = game.Random(40) / 100f + 1f;
             this.ShoulderPos = this.ShoulderPos * scale;
             this.ArmLength *= scale;
             // memberNum picks the texture, so a texture must exist for every number GetCrewMember

@@ -134,7 +134,7 @@ namespace Fields.Actors
 
             if (speed > 0)
             {
-                Vector3 direction = new Vector3((float)Math.Sin((float)rotationY), 0, (float)Math.Cos((float)rotationY));
+                Vector3 direction = new Vector3((float)Math.Sin(rotationY), 0, (float)Math.Cos(rotationY));
 
                 // Speed is scaled per 15 ms; at speed 1 and dt 30, the boss moves 2 units.
                 position += direction * this.speed * (dt / 15);

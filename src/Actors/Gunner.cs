@@ -41,7 +41,7 @@ namespace Fields.Actors
             Vector3 planeDirection = direction;
             planeDirection.Y = 0;
             // Atan2 handles horizontal targets and both signs, unlike the Atan in the base class.
-            float rotZ = (float)Math.Atan2((double)direction.Y, (double)planeDirection.Length());
+            float rotZ = (float)Math.Atan2(direction.Y, planeDirection.Length());
 
             Matrix manipulator = Matrix.CreateRotationZ(rotZ);
             animationPlayer.BoneManipulators.Add(new AnimationPlayer.BoneManipulator("man:gun", manipulator));

@@ -74,8 +74,7 @@ namespace Fields.Actors
 
         protected override Actor GetClone()
         {
-            JungleBoss obj = new JungleBoss();
-            return obj;
+            return new JungleBoss();
         }
         //constuctors
         public JungleBoss() { }

@@ -199,8 +199,7 @@ namespace Fields.Actors
 
         protected override Actor GetClone()
         {
-            NinjaBoss obj = new NinjaBoss();
-            return obj;
+            return new NinjaBoss();
         }
 
         public bool Invulnerable = true;

@@ -101,7 +101,7 @@ namespace Fields.Actors
         /// Plague damage: 5 life at most once every 100 units of plague time. The 2000 set in
         /// InitParams lets the first bite land immediately.
         /// </summary>
-        public void PlageBite()
+        public void PlagueBite()
         {
             if (plagueTimer >= 100.0f)
             {
@@ -163,7 +163,7 @@ namespace Fields.Actors
             }
             if (game.TwoPlayer)
             {
-                if (!airbourne && !shot)
+                if (!airborne && !shot)
                 {
                     game.RezPos = position;
                 }

@@ -34,7 +34,7 @@ namespace Fields.Actors
                 // Ends the airborne state that liftsword may leave behind, before the base action
                 // runs.
                 if (CurrentAction == "liftsword")
-                    airbourne = false;
+                    airborne = false;
                 base.Action(action);
             }
 

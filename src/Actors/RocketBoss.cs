@@ -56,7 +56,7 @@ namespace Fields.Actors
                     break;
                 case "stop":
                     speed = 0;
-                    if (!airbourne)
+                    if (!airborne)
                     {
                         Animate("Idle");
                         CurrentAction = action;
@@ -171,14 +171,14 @@ namespace Fields.Actors
         public override void Update(float dt)
         {
             //do we have a vulnerable jungle boss under attack?  It will use us as as shield, and we must de-activate.
-            bool noJungleBosses = true;
+            bool noTerraCottaStanding = true;
             // Field drops once no TerraCotta is left standing, even without a rocket hit.
             foreach (Actor actor in game.actorEngine.Actors)
             {
                 if (actor is TerraCotta && !actor.shot)
-                    noJungleBosses = false;
+                    noTerraCottaStanding = false;
             }
-            if (noJungleBosses) immuneField.FadeOff();
+            if (noTerraCottaStanding) immuneField.FadeOff();
 
 
             dt = game.Fields.GetPlayerElapsedTime(position);

@@ -17,7 +17,7 @@ namespace Fields.Actors
         public override void Update(float dt)
         {
             // Adds a half turn (pi) so the model faces the other way from rotationY.
-            rotation = Matrix.CreateRotationY(rotationY + 3.1415927f);
+            rotation = Matrix.CreateRotationY(rotationY + Helper.pi);
         }
 
         protected override Actor GetClone()

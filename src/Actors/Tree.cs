@@ -46,8 +46,7 @@ namespace Fields.Actors
 
         protected override Actor GetClone()
         {
-            Tree obj = new Tree();
-            return obj;
+            return new Tree();
         }
 
         //constuctors

@@ -59,26 +59,26 @@ namespace Fields.Actors
 
         private void FindTarget()
         {
-            Actor result = null;
-            Actor crewMate = null;
+            Actor player = null;
+            Actor target = null;
 
             foreach (Actor a in game.actorEngine.Actors)
                 if (a != this && a.skinned && a.Targetable 
                     && a.position.Y >= game.terrain.GetHeight(ref this.position) - 100 &&
                     Vector2.Distance(new Vector2(startPos.X, startPos.Z), new Vector2(a.position.X, a.position.Z)) < 400.0f)
                     if (a is Player)
-                        result = a;
+                        player = a;
                     else
-                        crewMate = a;
+                        target = a;
                         
 
             // A player in range is chosen over crew; among several of one kind the last found
             // wins.
-            if (result != null)
-                crewMate = result;
+            if (player != null)
+                target = player;
 
             // When nothing qualifies, IndexOf(null) returns -1, which makes Update give up.
-            TargetedActor = game.actorEngine.Actors.IndexOf(crewMate);
+            TargetedActor = game.actorEngine.Actors.IndexOf(target);
         }
 
         public override void Action(string action)
@@ -203,9 +203,6 @@ namespace Fields.Actors
             }
 
             position.Y = game.terrain.GetHeight(ref position) - depth;
-
-            if (Dead)
-                Dead = Dead;
         }
 
         private void ChompTarget()
@@ -214,7 +211,7 @@ namespace Fields.Actors
             // A shot target lies on the ground, so the bite point is raised 60 to match it.
             if (chompTarget.shot)
                 h.Y += 60;
-            if (Vector3.Distance(position, chompTarget.position + h) < 60.0f && !chompTarget.airbourne
+            if (Vector3.Distance(position, chompTarget.position + h) < 60.0f && !chompTarget.airborne
                 && chompTarget.Collision(chompTarget.ragDoll.Parts[0].Position, Vector3.Left, 10.0f))
             {
                 chompTarget.Life = 0;

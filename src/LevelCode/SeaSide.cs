@@ -105,7 +105,7 @@ namespace Fields.LevelCode
             // past X 11100 and with a point set, the respawn is fixed at the given spot.
             if (p.X > 5226 && p.X < 5958)
             {
-                if (!game.Players[0].airbourne && p.Y > -200)
+                if (!game.Players[0].airborne && p.Y > -200)
                 {
                     game.RezPos = p;
                 }

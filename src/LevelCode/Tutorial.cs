@@ -45,7 +45,7 @@ namespace Fields.LevelCode
             Vector3 pos = game.Players[0].position;
             // The respawn point only follows the player while grounded, alive and above Y -260, so
             // a fall never becomes a respawn spot.
-            if (!game.Players[0].airbourne && !game.Players[0].shot && pos.Y > -260)
+            if (!game.Players[0].airborne && !game.Players[0].shot && pos.Y > -260)
             {
                 game.RezPos = pos;
             }
