@@ -27,11 +27,11 @@ namespace Fields
             float dt = game.Fields.GetElapsedTime(ref position);
             position += velocity * dt;
 
-            // alpha2 is a parabola over the lifetime: 0 at birth, 1 at half life, 0 at the end, so
+            // alpha is a parabola over the lifetime: 0 at birth, 1 at half life, 0 at the end, so
             // each flame fades in and out.
-            float alpha = lifeTime / lifeSpan;
-            float alpha2 = 4 * alpha * (1 - alpha);
-            color = new Color(new Vector4(1.0f, 1.0f, 1.0f, alpha2));
+            float age = lifeTime / lifeSpan;
+            float alpha = 4 * age * (1 - age);
+            color = new Color(new Vector4(1.0f, 1.0f, 1.0f, alpha));
 
             // Age grows after colouring, so the first frame draws fully transparent.
             lifeTime += dt;

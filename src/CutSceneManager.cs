@@ -94,8 +94,8 @@ namespace Fields
             game.cameraControl.Mode = "normal";
             game.cameraControl.ZoomOffset = Vector3.Zero;
             game.Fields.GlobalSpeed = 1.0f;
-            CutScene player_cutscene = (CutScene)game.Players[0].Automation.currentBehaviour;
-            player_cutscene.speed = "walk";
+            CutScene playerCutScene = (CutScene)game.Players[0].Automation.currentBehaviour;
+            playerCutScene.speed = "walk";
 
             InCutScene = false;
                 InStory = false;
@@ -140,7 +140,7 @@ namespace Fields
             crewScore = crewCount * 10000;
             // Lives bonus halves with each extra life used: 0 used gives 50000, 1 gives 25000, 3
             // gives 12500.
-            livesScore = (int)(50000.0f / ((float)game.MetaGamePlay.LivesUsed + 1.0f));
+            livesScore = (int)(50000.0f / (game.MetaGamePlay.LivesUsed + 1.0f));
             if (livesScore < 0)
                 livesScore = 0;
 

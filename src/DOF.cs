@@ -138,7 +138,7 @@ namespace Fields
             depthEffect.Begin();
             depthEffect.CurrentTechnique.Passes[0].Begin();
             // BlurMap must be set before the draw so the combine sees the fully blurred texture.
-            depthEffect.Parameters["BlurMap"].SetValue((Texture)target2.GetTexture());
+            depthEffect.Parameters["BlurMap"].SetValue(target2.GetTexture());
             depthEffect.Parameters["Focus1"].SetValue(graphicsEngine.Focus1);
             depthEffect.Parameters["Focus2"].SetValue(graphicsEngine.Focus2);
             depthEffect.CommitChanges();

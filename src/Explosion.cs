@@ -95,7 +95,7 @@ namespace Fields
                 particles[i].Initialize(velocity, 1, Position + offset, dir, lifespan, rot, mult);
                 
                 spriteArray[i].Position = particles[i].Position;
-                spriteArray[i].Color = particles[i].Alpha;
+                spriteArray[i].Color = particles[i].Color;
 
                 Dead = false;
             }
@@ -105,38 +105,39 @@ namespace Fields
         {
             base.Update();
 
-            int sum = 0;
+            int deadCount = 0;
             for (int i = 0; i < particleCount; i++)
             {
                 if (!particles[i].Dead)
                 {
                     particles[i].Update();
                     spriteArray[i].Position = particles[i].Position;
-                    spriteArray[i].Color = particles[i].Alpha;
+                    spriteArray[i].Color = particles[i].Color;
 
                     // Check fire probes for collision
                     if (i < probes.Length)
                     {
                         // Reach grows as the particle fades: alpha 255 gives 0.5, and alpha 0
                         // gives 128.
-                        float effDist = ((float)(256 - particles[i].Alpha.A)) * 0.5f;
+                        float effDist = (256 - particles[i].Color.A) * 0.5f;
                         game.actorEngine.Explosion(particles[i].Position,particles[i].Direction,effDist,this);
                     }
                 } 
                 else 
                 {
-                    sum++;
+                    deadCount++;
                 }
             }
 
-            if (sum == particleCount)
+            if (deadCount == particleCount)
                 Dead = true;
 
-            Vector3 mult = new Vector3(1.0f, 0.35f, 0);
-            // sum also counts the slots never started, so this is the share of started particles
-            // still alive. With 200 wanted and 100 dead, sum is 900 and fadeVal is 0.5.
-            float fadeVal = 1 - ((float)(sum - particleCount + wantedParticles) / (float)wantedParticles);
-            game.graphicsEngine.PointLight(Position,mult*fadeVal);
+            Vector3 lightColor = new Vector3(1.0f, 0.35f, 0);
+            // deadCount also counts the slots never started, so this is the share of started
+            // particles still alive. With 200 wanted and 100 dead, deadCount is 900 and fadeVal is
+            // 0.5.
+            float fadeVal = 1 - ((float)(deadCount - particleCount + wantedParticles) / (float)wantedParticles);
+            game.graphicsEngine.PointLight(Position,lightColor*fadeVal);
         }
 
         public override void Draw()

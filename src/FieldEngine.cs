@@ -168,7 +168,7 @@ namespace Fields {
         public bool StartTemporal(Vector3 position)
         {
             // A field that is already dying can be replaced right away by a new one.
-            if (temporalField == null || temporalField.Dieing)
+            if (temporalField == null || temporalField.Dying)
             {
                 temporalField = new TemporalField(position, game);
                 return true;
@@ -178,7 +178,7 @@ namespace Fields {
 
         public bool EndTemporal()
         {
-            if (temporalField != null && !temporalField.Dieing)
+            if (temporalField != null && !temporalField.Dying)
             {
                 temporalField.Die();
                 return true;

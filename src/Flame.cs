@@ -14,7 +14,7 @@ namespace Fields
 
         public Vector3 Position;
         public Vector3 Direction;
-        public Color Alpha;
+        public Color Color;
         public bool Dead = true;
 
         public Flame(FieldsGame game)
@@ -34,7 +34,7 @@ namespace Fields
             Direction = direction;
             lifeSpan = lifespan;
             lifeTime = 0;
-            Alpha = new Color(new Vector4(1, 1, 1, a));
+            Color = new Color(new Vector4(1, 1, 1, a));
             Dead = false;
         }
 
@@ -50,7 +50,7 @@ namespace Fields
                 lifeTime = lifeSpan;
                 Dead = true;
             }
-            Alpha = new Color(new Vector4(1, 1, 1, alpha * (1 - lifeTime / lifeSpan)));
+            Color = new Color(new Vector4(1, 1, 1, alpha * (1 - lifeTime / lifeSpan)));
         }
 
         /// <summary>

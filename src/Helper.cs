@@ -52,10 +52,7 @@ namespace Fields
             Quaternion quat = Quaternion.CreateFromYawPitchRoll(hRot + 1.6f, 
                                                           0, vRot);
 
-            Vector3 baseVector = new Vector3();
-            baseVector = Vector3.Left;
-            baseVector = Vector3.Transform(baseVector, quat);
-            return baseVector;
+            return Vector3.Transform(Vector3.Left, quat);
         }
 
         /// <summary>
@@ -67,20 +64,20 @@ namespace Fields
             string newString = "";
             int i;
             // -1 while the line has no space left to break at.
-            int j = -1;
+            int lastSpace = -1;
             for (i = 0; i < text.Length; i++)
             {
                 newString = newString + text[i];
-                if (text[i] == ' ') j = newString.Length - 1;
-                if (font.MeasureString(newString).X > maxWidth && j >= 0)
+                if (text[i] == ' ') lastSpace = newString.Length - 1;
+                if (font.MeasureString(newString).X > maxWidth && lastSpace >= 0)
                 {
-                    newString = newString.Remove(j, 1);
-                    newString = newString.Insert(j, "\r\n");
-                    j = -1;
+                    newString = newString.Remove(lastSpace, 1);
+                    newString = newString.Insert(lastSpace, "\r\n");
+                    lastSpace = -1;
                 }
                 // The replacement made the string one character longer, so the space index is
                 // recorded again afterwards, unless that space was the one replaced.
-                if (text[i] == ' ' && newString.EndsWith(" ")) j = newString.Length - 1;
+                if (text[i] == ' ' && newString.EndsWith(" ")) lastSpace = newString.Length - 1;
             }
             return newString;
         }

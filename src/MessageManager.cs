@@ -59,8 +59,7 @@ namespace Fields
         public void AddMessage(Vector2 position, Texture2D icon, string text, 
 			Color color, SpriteFont font, int lifeSpan, bool shadow)
         {
-			Message message = new Message(position, icon, text, color, font, lifeSpan, shadow, game);
-            messages.Add(message);
+			messages.Add(new Message(position, icon, text, color, font, lifeSpan, shadow, game));
 		}
 		public void AddMessage(Texture2D icon, string text, Color color)
 		{
@@ -84,8 +83,7 @@ namespace Fields
 			if (scrollBox.Count > 0 && diff < 70)
             for (int i = scrollBox.Count - 1; i >= 0; i--)
 			{
-                Message m = scrollBox[i];
-                m.Position.Y -= 70 - diff;
+                scrollBox[i].Position.Y -= 70 - diff;
 			}
 			scrollBox.Add(message);
 			

@@ -42,7 +42,7 @@ namespace Fields
         FlyingRocks flyingRocks;
 
         ThreadWorker[] threadWorkers;
-        int core = 0;
+        int nextWorker = 0;
         public string coreAlloc;
 
         #endregion
@@ -300,9 +300,9 @@ namespace Fields
         {
             if (!pp.Dead) 
             {
-                // Round-robin over workers; core is reset to 0 each frame so the spread starts
-                // from the first worker every time.
-                threadWorkers[core++ % cores.Length].workQueue.Enqueue(pp);
+                // Round-robin over workers; nextWorker is reset to 0 each frame so the spread
+                // starts from the first worker every time.
+                threadWorkers[nextWorker++ % cores.Length].workQueue.Enqueue(pp);
             }
         }
 
@@ -331,7 +331,7 @@ namespace Fields
             game.Fields.ClearDead();
             game.actorEngine.ClearDead();
 
-            core = 0;
+            nextWorker = 0;
 
             QueueWork(dirtClouds);
             QueueWork(explosions);

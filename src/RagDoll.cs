@@ -147,15 +147,15 @@ namespace Fields
                     p.Grounded = true;
                     
                     // Determine how close the part is to the terrain
-                    float dif = Game.terrain.GetFineHeight(p.Position) + effectiveRadius - p.Position.Y;
+                    float depth = Game.terrain.GetFineHeight(p.Position) + effectiveRadius - p.Position.Y;
 
-                    // IsUnderFine means the sphere bottom is below ground, so dif is how deep the
+                    // IsUnderFine means the sphere bottom is below ground, so depth is how deep the
                     // part sits. Up to 10 units it is lifted out and bounced. Any deeper and it
                     // stays put and loses its speed.
-                    if (dif < 10)
+                    if (depth < 10)
                     {
                         // Bring the part closer to the terrain elevation
-                        p.PosAdjust = new Vector3(0, dif, 0);
+                        p.PosAdjust = new Vector3(0, depth, 0);
                         p.Position += p.PosAdjust;
 
                         // Add upward impulse
@@ -168,10 +168,10 @@ namespace Fields
                 }
 
                 // If part is close to the ground, or already in contact, apply upward impulse on other parts
-                float yDif = groundPos.Y - Game.terrain.GetFineHeight(groundPos);
+                float heightAboveGround = groundPos.Y - Game.terrain.GetFineHeight(groundPos);
                 // Grounded is cleared once it has been used, so it only signals contact for the
                 // current step.
-                if (yDif < 1 || p.Grounded)
+                if (heightAboveGround < 1 || p.Grounded)
                 {
                     p.Grounded = false;
 
@@ -182,12 +182,12 @@ namespace Fields
                             Vector3 between = Parts[k].Position - p.Position;
                             if (between != Vector3.Zero) between.Normalize();
 
-                            float sum = -Vector3.Dot(-between, Vector3.Up);
-                            float subtract = -Vector3.Dot(Parts[k].ForceDirection, Vector3.Up);
+                            float above = -Vector3.Dot(-between, Vector3.Up);
+                            float falling = -Vector3.Dot(Parts[k].ForceDirection, Vector3.Up);
 
                             // The product is largest when part k sits straight above this part and
                             // is moving straight down.
-                            float impulse = Parts[k].Magnitude * sum * subtract;                             
+                            float impulse = Parts[k].Magnitude * above * falling;                             
 
                             Parts[k].AddForce(Vector3.Up, impulse * 0.2f);
 
@@ -227,10 +227,10 @@ namespace Fields
             if (u2 != Vector3.Zero) u2.Normalize();
 
             // Stop the rag doll becoming 'straight'
-            float dif2 = Vector3.Dot(u1,u2);
+            float limbDot = Vector3.Dot(u1,u2);
             // While the angle between the two limbs is under about 154 degrees (dot above -0.9),
             // the two children are each moved dt/2 directly away from one another.
-            if (dif2 > -0.9)
+            if (limbDot > -0.9)
             {
                 Vector3 push = Parts[2].WantedPosition - Parts[1].WantedPosition;
                 if (push != Vector3.Zero) push.Normalize();
@@ -252,7 +252,7 @@ namespace Fields
 
             // Ensure parts maintain a healthy distance from the root
             // The correction is applied half to the root, half to other parts
-            Vector3 sum2 = Vector3.Zero;
+            Vector3 rootShift = Vector3.Zero;
             for (int i = 1; i < 3; i++)
             {
                 Part p = Parts[i];
@@ -263,10 +263,10 @@ namespace Fields
 
                 if (between != Vector3.Zero) between.Normalize();
                 
-                sum2 += between * change;
+                rootShift += between * change;
             }
 
-            root.WantedPosition += sum2/2;
+            root.WantedPosition += rootShift/2;
 
             if (float.IsNaN(root.WantedPosition.X))
             {
@@ -302,12 +302,12 @@ namespace Fields
                     return;
                 }
 
-                Vector3 mult1 = p.ForceDirection * p.Magnitude;
+                Vector3 velocity = p.ForceDirection * p.Magnitude;
                 // The measured move is turned into a speed: at dt 20, one unit becomes 50. At dt
                 // 30 it gets 0.15 of the blend weight.
-                Vector3 mult2 = p.Movement * 50 * (20 / dt);
+                Vector3 measuredVelocity = p.Movement * 50 * (20 / dt);
                 float lerpVal = 0.15f * (dt/30);
-                Vector3 forceDir = Vector3.Lerp(mult1, mult2, lerpVal);
+                Vector3 forceDir = Vector3.Lerp(velocity, measuredVelocity, lerpVal);
                 float forceLength = forceDir.Length();
                 if (float.IsNaN(forceLength))
                 {
@@ -330,8 +330,8 @@ namespace Fields
             {
                 Part p = Parts[i];
                 Vector3 forward = new Vector3((float)Math.Sin(Actor.rotationY), 0, (float)Math.Cos(Actor.rotationY));
-                float YRot2 = (float)Actor.rotationY + (float)Math.PI / 2;
-                Vector3 right = new Vector3((float)Math.Sin(YRot2), 0, (float)Math.Cos(YRot2));
+                float rightRotation = Actor.rotationY + Helper.halfPi;
+                Vector3 right = new Vector3((float)Math.Sin(rightRotation), 0, (float)Math.Cos(rightRotation));
                 Vector3 between = p.Position - root.Position;
                 
                 Vector3 flat = between;
@@ -341,8 +341,8 @@ namespace Fields
                 // measure Parts[1] from hanging straight down and Parts[2] from standing straight
                 // up.
                 float rotX = (float)Math.Atan(flat.Length() / between.Y);
-                if (between.Y > 0 && i == 1) rotX = -(float)Math.PI + rotX;
-                else if (between.Y < 0 && i == 2) rotX += (float)Math.PI;
+                if (between.Y > 0 && i == 1) rotX = -Helper.pi + rotX;
+                else if (between.Y < 0 && i == 2) rotX += Helper.pi;
 
                 if (flat != Vector3.Zero) flat.Normalize();
                 if (forward != Vector3.Zero) forward.Normalize();
@@ -402,11 +402,10 @@ namespace Fields
             Vector3 vY  = Vector3.Cross(vX, up); Vector3.Normalize(ref vY, out vY);
             Vector3 vZ  = Vector3.Cross(vY, vX); 
 
-            Matrix mOut = new Matrix(vX.X, vX.Y, vX.Z, 0,
-                                     vZ.X, vZ.Y, vZ.Z, 0,
-                                     vY.X, vY.Y, vY.Z, 0,
-                                     0   , 0   , 0   , 1);
-            return mOut;
+            return new Matrix(vX.X, vX.Y, vX.Z, 0,
+                              vZ.X, vZ.Y, vZ.Z, 0,
+                              vY.X, vY.Y, vY.Z, 0,
+                              0   , 0   , 0   , 1);
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace Fields
     public class Rocket : ParticleParent
     {
         private Vector3 position, direction;
-        private float fly_speed = 0.5f, scale = 0.8f;
+        private float flySpeed = 0.5f, scale = 0.8f;
         private bool rotated = false;
         private FireBlast blast;
         private Matrix rotation;
@@ -59,18 +59,18 @@ namespace Fields
             {
                 float rotY = (float)Math.Atan2(direction.X, direction.Z);
                 
-                Vector3 dir2 = direction;
-                dir2.Y = 0;
+                Vector3 flatDirection = direction;
+                flatDirection.Y = 0;
                 
                 // Pitch comes from the vertical part against the horizontal length, so a level
                 // shot has zero pitch.
-                float rotX = -(float)Math.Atan2(direction.Y, dir2.Length());
+                float rotX = -(float)Math.Atan2(direction.Y, flatDirection.Length());
 
                 rotation = Matrix.CreateRotationX(rotX) * Matrix.CreateRotationY(rotY);
                 rotated = true;
             }
 
-            position += direction * fly_speed * dt;
+            position += direction * flySpeed * dt;
             blast.Position = position - direction * 20;
 
             Vector3 p1 = game.Players[0].position;
@@ -102,8 +102,8 @@ namespace Fields
             {
                 // Hits on the boss are ignored so its own rockets pass through it; the cast throws
                 // if the boss is not a RocketBoss.
-                global::Fields.Actors.RocketBoss RB = (global::Fields.Actors.RocketBoss)game.levelClass.Boss;
-                if (shot == RB)
+                RocketBoss boss = (RocketBoss)game.levelClass.Boss;
+                if (shot == boss)
                 {
                     return;
                 }

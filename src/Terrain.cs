@@ -114,7 +114,7 @@ namespace Fields
         /// </summary>
         public bool NearbyIsland(Vector3 position, float angle)
         {
-            Vector3 delta = new Vector3((float)Math.Sin((float)angle), 0, (float)Math.Cos((float)angle));
+            Vector3 delta = new Vector3((float)Math.Sin(angle), 0, (float)Math.Cos(angle));
             position += delta * 4 * 5;
             for (int i = 0; i < 20; i++)
             {
@@ -243,12 +243,12 @@ namespace Fields
             game.graphicsEngine.device.Vertices[0].SetSource(vertexBuffer, 0, vertexDec.GetVertexStrideSize(0));
             game.graphicsEngine.device.Indices = indexBuffer;
 
-            Matrix World = game.graphicsEngine.viewMatrix * game.graphicsEngine.projectionMatrix;
+            Matrix viewProjection = game.graphicsEngine.viewMatrix * game.graphicsEngine.projectionMatrix;
 
             TerrainEffect.CurrentTechnique = TerrainEffect.Techniques["Textured"];
             TerrainEffect.Parameters["CameraX"].SetValue(game.graphicsEngine.cameraPosition.X);
 
-            TerrainEffect.Parameters["WVPmatrix"].SetValue(World);
+            TerrainEffect.Parameters["WVPmatrix"].SetValue(viewProjection);
             TerrainEffect.Parameters["Ambient"].SetValue(game.graphicsEngine.Ambient);
             TerrainEffect.Parameters["LightDirection"].SetValue(game.graphicsEngine.LightDirection);
             TerrainEffect.Parameters["LightColor"].SetValue(game.graphicsEngine.LightColor);
@@ -259,19 +259,19 @@ namespace Fields
        
             TerrainEffect.Parameters["ShadowTexture"].SetValue(game.graphicsEngine.ShadowMap);
             int start;
-            int tris;
+            int vertexCount;
 
             int x = (int)game.graphicsEngine.cameraPosition.X;
             // Only about 300 columns around the camera are drawn, starting 150 columns left of it.
             start = ((x / 6) - visibleWidth / 2) * (height);
             if (start < 0)
                 start = 0;
-            tris = (visibleWidth) * (height);
+            vertexCount = (visibleWidth) * (height);
 
             // The window is clipped to stay five columns short of the end of the vertex data.
-            if (start + tris > vertices.Length - (height * 5))
+            if (start + vertexCount > vertices.Length - (height * 5))
             {
-                tris = vertices.Length - start - (height * 5);
+                vertexCount = vertices.Length - start - (height * 5);
             }
             TerrainEffect.Begin();
             foreach (EffectPass pass in TerrainEffect.CurrentTechnique.Passes)
@@ -279,7 +279,7 @@ namespace Fields
                 pass.Begin();
 
                 game.graphicsEngine.device.DrawIndexedPrimitives(PrimitiveType.TriangleList,
-                    start, 0, tris, 0, tris * 2);
+                    start, 0, vertexCount, 0, vertexCount * 2);
 
                 pass.End();
             }

@@ -55,15 +55,15 @@ namespace Fields
             // once.
             for (int i = 0; i < 2000;i++)
             {
-                float height = (float)game.Random(350);
+                float height = game.Random(350);
 
-                float radius = game.Random(500) - 250;
-                float radius2 = game.Random(500) - 250;
+                float offsetX = game.Random(500) - 250;
+                float offsetZ = game.Random(500) - 250;
 
                 Vector3 pos = new Vector3(
-                    this.position.X + radius,
-                    (float)(this.position.Y + height),
-                    this.position.Z + radius2);
+                    this.position.X + offsetX,
+                    this.position.Y + height,
+                    this.position.Z + offsetZ);
 
                 Color color = new Color(
                     (byte)(100 + game.Random(100)),
@@ -78,18 +78,18 @@ namespace Fields
             // radius is 350 plus up to 109. Angles run from 0 to 6.2 radians.
             for (int i = 2000; i < maxParticles; i++)
             {
-                float height = (float)game.Random(350);
+                float height = game.Random(350);
                 float radius = height + game.Random((int)(height / 3) + 10) + height/6;
                 
                 float angle = (game.Random(6200) / 1000.0f);
 
-                float radius2 = (float)(Math.Sin(angle) * radius);
-                float radius3 = (float)(Math.Cos(angle) * radius);
+                float offsetX = (float)(Math.Sin(angle) * radius);
+                float offsetZ = (float)(Math.Cos(angle) * radius);
 
                 Vector3 pos = new Vector3(
-                    position.X + radius2 ,
-                    (float)(position.Y + height),
-                    position.Z + radius3);
+                    position.X + offsetX ,
+                    position.Y + height,
+                    position.Z + offsetZ);
 
                 Color color = new Color(
                     (byte)(100 + game.Random(100)),
@@ -138,9 +138,9 @@ namespace Fields
 
             // Actors are only affected once at least 3000 particles are active, about 67 updates
             // after Initialize.
-            float alive = ((float)currentParticles) / (float)maxParticles;
+            float activeFraction = ((float)currentParticles) / (float)maxParticles;
             
-            if (alive < 0.5)
+            if (activeFraction < 0.5)
             {
                 return;
             }

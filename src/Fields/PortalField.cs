@@ -59,10 +59,10 @@ namespace Fields.Fields
             {
                 // Three-step swap through a parking spot: without it, actors moved to end 0 would
                 // be moved straight back to end 1.
-                Vector3 temp = new Vector3(-1000, -1000, -1000);
-                MoveActors(positions[0], temp);
+                Vector3 parkingSpot = new Vector3(-1000, -1000, -1000);
+                MoveActors(positions[0], parkingSpot);
                 MoveActors(positions[1], positions[0]);
-                MoveActors(temp, positions[1]);
+                MoveActors(parkingSpot, positions[1]);
                 // The swap runs once on the update after flash is set, so the white flash is drawn
                 // for one frame.
                 Dead = true;
@@ -120,8 +120,7 @@ namespace Fields.Fields
                             Matrix.CreateTranslation(position));
                         effect.Parameters["View"].SetValue(game.graphicsEngine.viewMatrix);
                         effect.Parameters["Projection"].SetValue(game.graphicsEngine.projectionMatrix);
-                        effect.Parameters["Plasma"].SetValue(
-                            (Microsoft.Xna.Framework.Graphics.Texture)game.graphicsEngine.Plasma);
+                        effect.Parameters["Plasma"].SetValue(game.graphicsEngine.Plasma);
                         effect.Parameters["LifeTime"].SetValue(this.LifeTime);
                     }
                     mesh.Draw();

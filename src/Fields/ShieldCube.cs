@@ -87,7 +87,7 @@ namespace Fields.Fields
                     effect.Parameters["World"].SetValue(world);
                     effect.Parameters["View"].SetValue(game.graphicsEngine.viewMatrix);
                     effect.Parameters["Projection"].SetValue(game.graphicsEngine.projectionMatrix);
-                    effect.Parameters["Plasma"].SetValue((Texture)game.graphicsEngine.Plasma);
+                    effect.Parameters["Plasma"].SetValue(game.graphicsEngine.Plasma);
                     effect.Parameters["LifeTime"].SetValue(lifeTime);
                 }
                 mesh.Draw();

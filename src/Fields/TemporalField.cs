@@ -13,7 +13,7 @@ namespace Fields.Fields
         // reach past that.
         const float radius = 500, lifeSpan = 5000, shrinkRate = 1f;
 
-        public bool Dieing;
+        public bool Dying;
         Model cube;
 
         public TemporalField(Vector3 position, FieldsGame game)
@@ -24,7 +24,7 @@ namespace Fields.Fields
 
         public void Die()
         {
-            Dieing = true;
+            Dying = true;
         }
 
         public override void Update(float dt)
@@ -35,7 +35,7 @@ namespace Fields.Fields
             {
                 game.Fields.EndTemporal();
             }
-            if (Dieing)
+            if (Dying)
             {
                 Radius -= dt * shrinkRate;
                 if (Radius <= 0)

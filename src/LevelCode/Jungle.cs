@@ -58,7 +58,7 @@ namespace Fields.LevelCode
                 treeLine[i] = (Tree)game.actorEngine.AddActor("Tree", Vector3.Zero);
                 // Scale ranges 2.0 to 4.9; bounding sphere radius and centre height are each 15
                 // times scale.
-                treeLine[i].scale = (float)random.Next(30) / 10f + 2f;
+                treeLine[i].scale = random.Next(30) / 10f + 2f;
                 treeLine[i].boundingSphere = new BoundingSphere(new Vector3(0, treeLine[i].scale * 15, 0),
                     treeLine[i].scale * 15);
                 NewTree(i, 0f);
@@ -227,7 +227,7 @@ namespace Fields.LevelCode
                 auto.Initialize(); //re-add the waypoints
 
                 // Time stamp for the 5000 ms wait in scene 12 before loading SeaSide.
-                c = (float)gameTime.TotalGameTime.TotalMilliseconds;
+                sceneStartTime = (float)gameTime.TotalGameTime.TotalMilliseconds;
 
                 cutSceneManager.FadeOut();
                 ++sceneUpto;
@@ -236,7 +236,7 @@ namespace Fields.LevelCode
 
             if (sceneUpto == 12)
             {
-                if (gameTime.TotalGameTime.TotalMilliseconds > (c + 5000))
+                if (gameTime.TotalGameTime.TotalMilliseconds > (sceneStartTime + 5000))
                 {
                     ++sceneUpto;
                     return;

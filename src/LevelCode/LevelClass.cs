@@ -12,7 +12,7 @@ namespace Fields.LevelCode
         protected FieldsGame game;
         protected CutSceneManager cutSceneManager;
         protected int sceneUpto;
-        protected float c;
+        protected float sceneStartTime;
         protected float dt;
         public int neededScore;
         protected string bossName;
@@ -104,21 +104,21 @@ namespace Fields.LevelCode
                 auto.finalAngle = 1000f;
                 auto.speed = "run";
                 auto.Initialize();
-                c = (float)now;
+                sceneStartTime = (float)now;
                 sceneUpto = 10;
             }
-            else if (sceneUpto == 10 && now > c + 2500)
+            else if (sceneUpto == 10 && now > sceneStartTime + 2500)
             {
                 cutSceneManager.ScoreTally();
                 sceneUpto++;
             }
             else if (sceneUpto == 11 && cutSceneManager.Done)
             {
-                c = (float)now;
+                sceneStartTime = (float)now;
                 cutSceneManager.FadeOut();
                 sceneUpto++;
             }
-            else if (sceneUpto == 12 && now > c + 5000)
+            else if (sceneUpto == 12 && now > sceneStartTime + 5000)
             {
                 game.LoadLevel(nextLevel);
                 cutSceneManager.Finish();

@@ -62,9 +62,8 @@ namespace Fields.LevelCode
             {
                 if (member is Comrade)
                 {
-                    Comrade c = (Comrade)member;
                     // Captive comrades skip their intro.
-                    c.DoneIntro = true;
+                    ((Comrade)member).DoneIntro = true;
                 }
             }
 

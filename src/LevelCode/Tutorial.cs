@@ -106,12 +106,12 @@ namespace Fields.LevelCode
                 auto.speed = "walk";
                 auto.Initialize();
                 // Start time for the 500 ms slow-motion pause before the completion text.
-                c = (float)gameTime.TotalGameTime.TotalMilliseconds; 
+                sceneStartTime = (float)gameTime.TotalGameTime.TotalMilliseconds; 
                 sceneUpto = 10;
             }
 			if (sceneUpto == 10)
 			{
-				if (gameTime.TotalGameTime.TotalMilliseconds>c+500) sceneUpto++;
+				if (gameTime.TotalGameTime.TotalMilliseconds>sceneStartTime+500) sceneUpto++;
 			}
             if (sceneUpto == 11)
             {
