@@ -48,7 +48,7 @@ namespace Fields
         public int FinalScore { get { return finalScore; } }
 
         //Faff controls
-        float barWidth = 0.1f;
+        float barHeightFraction = 0.1f;
 
         public CutSceneManager(FieldsGame game) : base(game) { }
 
@@ -402,7 +402,7 @@ namespace Fields
 
             // Bar height is 10% of the screen at full BarPos, e.g. 72 pixels on a 720 line back
             // buffer.
-            float barHeight = height * barWidth * BarPos;
+            float barHeight = height * barHeightFraction * BarPos;
 
             // Lives left (if zero) message
             if (needRestart)
@@ -490,7 +490,7 @@ namespace Fields
             // Upper and lower bars
 
             spriteBatch.Draw(game.graphicsEngine.FlameParticle, new Rectangle(0, 0, width, (int)barHeight), Color.Black);
-            spriteBatch.Draw(game.graphicsEngine.FlameParticle, new Rectangle(0, (int)(height - barHeight), width, (int)(height * barWidth + 5)), Color.Black);
+            spriteBatch.Draw(game.graphicsEngine.FlameParticle, new Rectangle(0, (int)(height - barHeight), width, (int)(height * barHeightFraction + 5)), Color.Black);
 
             // Full-screen fade is drawn last so it covers the bars and all text.
             spriteBatch.Draw(game.graphicsEngine.FlameParticle, new Rectangle(0, 0, width, height), new Color(0, 0, 0, (byte)(fade * 255)));

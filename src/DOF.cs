@@ -98,7 +98,7 @@ namespace Fields
             blurEffect.CurrentTechnique.Passes[0].Begin();
 
             // Set the blur effect parameters based on texture size.
-            SetBlurEffectParameters(1.0f / (float)resolve.Width, 0);
+            SetBlurEffectParameters(1.0f / resolve.Width, 0);
             blurEffect.CommitChanges();
 
             // Draw the source texture.
@@ -118,7 +118,7 @@ namespace Fields
             blurEffect.CurrentTechnique.Passes[0].Begin();
 
             // Set the blur effect parameters based on texture size.
-            SetBlurEffectParameters(0, 1.0f / (float)resolve.Height);
+            SetBlurEffectParameters(0, 1.0f / resolve.Height);
             blurEffect.CommitChanges();
 
             // The vertical pass still uses the resolve height for its step, so target1 is assumed

@@ -160,7 +160,7 @@ namespace Fields
         {
             vertices = new VertexPositionNormalTexture[width * height];
 
-            float d = 0.03f;
+            float textureScale = 0.03f;
             for (int z = 0; z < height; z++)
             {
                 for (int x = 0; x < width; x++)
@@ -170,7 +170,7 @@ namespace Fields
                     // Vertices are stored column by column, z + x * height, which the index
                     // builder and the draw window both assume.
                     vertices[z + x * height].Position = pos;
-                    vertices[z + x * height].TextureCoordinate = new Vector2(x, z) * d;
+                    vertices[z + x * height].TextureCoordinate = new Vector2(x, z) * textureScale;
                 }
             }
 
@@ -186,16 +186,14 @@ namespace Fields
         {
             indices = new int[(width) * (height) * 6];
             int counter = 0;
-            // Loop names are swapped, but with column-major storage this walks each column and
-            // pairs it with the next.
-            for (int z = 0; z < width - 1; z++)
+            for (int x = 0; x < width - 1; x++)
             {
-                for (int x = 0; x < height - 1; x++)
+                for (int z = 0; z < height - 1; z++)
                 {
-                    int lowerLeft = x + z * height;
-                    int lowerRight = (x + 1) + z * height;
-                    int topLeft = x + (z + 1) * height;
-                    int topRight = (x + 1) + (z + 1) * height;
+                    int lowerLeft = z + x * height;
+                    int lowerRight = (z + 1) + x * height;
+                    int topLeft = z + (x + 1) * height;
+                    int topRight = (z + 1) + (x + 1) * height;
 
                     indices[counter++] = topLeft;
                     indices[counter++] = lowerRight;

@@ -66,13 +66,13 @@ namespace Fields.AI
                     actor.TargetedActor = int.Parse(detail);
                     targetTimer = -1.0f;
 
-                    Actor target = game.actorEngine.Actors[actor.TargetedActor];
-                    Vector3 diff = target.position - actor.position;
+                    Actor targetActor = game.actorEngine.Actors[actor.TargetedActor];
+                    Vector3 diff = targetActor.position - actor.position;
 
                     // Stops halfway to the target plus 50 units; for example, 300 units away gives
                     // a stop distance of 200.
                     wantedDist = diff.Length() / 2.0f + 50;
-                    targetRounds = target.RoundsLeft;
+                    targetRounds = targetActor.RoundsLeft;
 
                     mode = "arrest";
                 }

@@ -64,9 +64,9 @@ namespace Fields.AI
                     actor.TargetedActor = int.Parse(detail);
                     targetTimer = -1.0f;
 
-                    Actor target = game.actorEngine.Actors[actor.TargetedActor];
+                    Actor targetActor = game.actorEngine.Actors[actor.TargetedActor];
 
-                    roundCount = target.RoundsLeft;
+                    roundCount = targetActor.RoundsLeft;
 
                     swarmCounter = 0;
 

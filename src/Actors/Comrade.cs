@@ -74,7 +74,7 @@ namespace Fields.Actors
                 case "interact":
                     Automation.Alignment = "friendly";
                     Automation.SetBehaviour("support");
-                    rotationY = (float)Math.PI / 2;
+                    rotationY = Helper.halfPi;
                     break;
                 case "shot":
                     // No damage before the intro, or until LifeTimer passes 3000 after it.

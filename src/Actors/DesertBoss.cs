@@ -144,7 +144,7 @@ namespace Fields.Actors
             else if (!shot)
                 position.Y = floatHeight;
 
-            rotation = Matrix.CreateRotationY(rotationY + (float)Math.PI);
+            rotation = Matrix.CreateRotationY(rotationY + Helper.pi);
             ragDoll.Update(dt);
 
             if (!shot)
