@@ -75,9 +75,6 @@ namespace Fields
                     newString = newString.Insert(lastSpace, "\r\n");
                     lastSpace = -1;
                 }
-                // The replacement made the string one character longer, so the space index is
-                // recorded again afterwards, unless that space was the one replaced.
-                if (text[i] == ' ' && newString.EndsWith(" ")) lastSpace = newString.Length - 1;
             }
             return newString;
         }
